@@ -1,0 +1,13 @@
+using System;
+using System.Collections.Generic;
+
+[Serializable]
+public class ActiveSkill
+{
+	
+	public List<string> l_IDs;
+	public Skill skill;
+	public float timer;
+
+
+}

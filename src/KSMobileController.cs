@@ -1,0 +1,10 @@
+using UnityEngine;
+using DG.Tweening;
+
+/// <summary>
+/// Component with no members.
+/// </summary>
+public class KSMobileController : MonoBehaviour
+{
+
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+using Newtonsoft.Json;
+
+[Serializable]
+public class PUNMessage_ELM_END
+{
+	[JsonProperty("r")]
+	public List<string> l_rank;
+	[JsonProperty("fr")]
+	public List<string> l_final_rank;
+	[JsonProperty("i")]
+	public List<int> l_score;
+	[JsonProperty("f")]
+	public List<int> l_finalScore;
+	[JsonProperty("b")]
+	public List<List<int>> l_buildings;
+}
