@@ -2,7 +2,6 @@ using UnityEngine;
 #if UIT_DEV_SETTING
 using SimpleJson;
 #else
-using SimpleJSON;
 #endif
 using System;
 using System.Collections.Generic;
@@ -63,7 +62,7 @@ public class AdmobController : AdNetworkController
 
     public override int getAdNetworkType()
     {
-        return (int)AdNetworkType.Admob;
+        return (int)AdNetworkType.GoogleAdmob;
     }
 
     protected override void addListeners()

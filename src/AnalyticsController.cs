@@ -64,7 +64,7 @@ public class AnalyticsController {
 		FirebaseAnalytics.LogEvent(__event, _lparam.ToArray());
 		string _str = _event;
 		for(int i = 0; i < _lparam.Count; i++) {
-			_str += "___" + _lparam[i];
+			_str += "___" + _param[i].Key + "_" + _param[i].Value;
 		}
 		_str = validName(_str);
 		FirebaseAnalytics.LogEvent(_str);

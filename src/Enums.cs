@@ -9,6 +9,10 @@ public enum GameMode
 	Normal,
 	TimeAttack,
 	Survival,
+	// older names of the single-player game, as the environment and the merge effects still call it
+	Play = Normal,
+	Career = Normal,
+	Classic,
 }
 
 [System.Serializable]
@@ -180,6 +184,9 @@ public enum MPType {
     Public, 
     Join, 
     Host, 
+    // the public match is the ranked one, and the one that spends energy
+    Rank = Public,
+    Solo = Public,
 }
 
 public enum MoveDirection {

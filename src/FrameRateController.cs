@@ -3,7 +3,6 @@ using Firebase;
 using Firebase.RemoteConfig;
 using Firebase.Analytics;
 using System;
-using Ixnonia.InputWise;
 
 /// <summary>
 /// Switches between the active and idle frame rates. After 5 s continuously idle, pending progress
@@ -110,7 +109,7 @@ public class FrameRateController : MonoBehaviour
             // When enabled, this forces a full collection every 30 frames during play.
             if (GameController.Instance.m_state == GameState.Playing && Time.frameCount % 30 == 0)
             {
-                GC.Collect();
+                System.GC.Collect();
             }
         }
     }

@@ -401,6 +401,18 @@ public class GameUtils
         return _x * 5 + _y;
     }
 
+    /// <summary>
+    /// Where (x, y) goes when the whole board turns a quarter (clockwise, or the other way with
+    /// _reverse): _final is the new cell and _first the corner of a two-leg path (along x, then y).
+    /// Returns the longest such path, 2 * (size - 1), so every tile ends within the same time.
+    /// </summary>
+    public static int RotateBoard(int _size, int _x, int _y, ref Vector2 _first, ref Vector2 _final, bool _reverse)
+    {
+        _final = _reverse ? new Vector2(_size - 1 - _y, _x) : new Vector2(_y, _size - 1 - _x);
+        _first = new Vector2(_final.x, _y);
+        return 2 * (_size - 1);
+    }
+
     public static Color PlayerIndexToColor(int _i)
     {
         // The player index here is 1-based. Index 1 reads the first color in the list.

@@ -4,7 +4,6 @@ using System.Linq;
 
 using UnityEngine;
 
-using BriviRa;
 
 using Ixnonia;
 
@@ -14,7 +13,7 @@ using USM = UnityEngine.SceneManagement.SceneManager;
 /// Live race view: keeps one Player per multiplayer ID, sorts them every frame and moves each score
 /// view along a bar spanning the current 5000-point band.
 /// </summary>
-public class MpComponent : GenericMenuViewComponent
+public class MPComponent_Surv : GenericMenuViewComponent
   {
     [Serializable]
     public class Player : IComparable <Player>
@@ -47,9 +46,11 @@ public class MpComponent : GenericMenuViewComponent
           {
             ID = _player.s_uID;
             name = _player.s_name;
-            // Score and level are not set here, so ranking uses only what was stored on the
-            // Player.
             self = (GameController.Instance.gc_multiplayer.s_selfID == _player.s_uID);
+            // score and best level of the own game or of the player's ghost board
+            GhostPlayer _ghost = GameController.Instance.gc_ghost.GetPlayer (_player.s_uID);
+            score = self ? GameController.Instance.gc_score.score : (_ghost != null ? _ghost.i_score : 0);
+            level = self ? GameController.Instance.gc_tileMap.self_tileMap.BestLevel () : (_ghost != null ? _ghost.tileMap.BestLevel () : 0);
 
             color = GameUtils.PlayerIndexToColor (_player.i_index);
           }
@@ -154,6 +155,17 @@ public class MpComponent : GenericMenuViewComponent
 
       foreach (var _status in l_statusView)
         _status.gameObject.SetActive (false);
+    }
+
+    // a new match (UIController_MP.Surv_Start): the entries are rebuilt from the seats
+    public void Reset()
+    {
+      Init();
+    }
+
+    public void SyncViewsFromMeta()
+    {
+      Init();
     }
 
     void AddSelfViewEntry(string _ID, PlayerState _player)

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
-using DOTweenExtension;
 
 /// <summary>
 /// Result page for the character's rewards: animates coin and experience gains, then offers to

@@ -1,7 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
 using Ixnonia;
-using Photon;
 
 /// <summary>
 /// One row of the post-match result list; it is filled once through Init and reads no state after

@@ -6,7 +6,6 @@ using UnityEngine;
 
 using DG.Tweening;
 
-using BriviRa;
 using Ixnonia;
 
 using Random = UnityEngine.Random;

@@ -32,6 +32,7 @@ public class PlayerData
     public bool b_playedOnce;
     
     public double d_dailyReward;
+    public double d_dailyUfoTime;
     
     public int i_completedGames;
     public int i_completedGamesThisVersion;
@@ -110,6 +111,8 @@ public class PlayerData
     public int i_hLevel = 2;
     public List<ThemeData> l_theme = new List<ThemeData>();
     public bool b_notif = true;
+    public bool b_music = true;
+    public bool b_sfx = true;
     public string s_lang = string.Empty;
     public string s_version = string.Empty;
     public float f_sen = 0.3f;

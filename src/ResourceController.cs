@@ -282,6 +282,10 @@ public class ResourceController : MonoBehaviour {
 			return d_chars[_ID].l_basic[0];
 		return d_chars[_ID].l_basic[int.Parse(_sID[_sID.Length - 1].ToString()) - 1];
 	}
+	public Texture2D GetCharBasicImage(string _ID)
+	{
+		return GetCharBasicImage(_ID, null);
+	}
 	public Texture2D GetCharSkinImage(string _ID, string _sID)
 	{
 		if(string.IsNullOrEmpty(_sID))
@@ -293,6 +297,10 @@ public class ResourceController : MonoBehaviour {
 		if(string.IsNullOrEmpty(_sID))
 			return d_chars[_ID].l_small[0];
 		return d_chars[_ID].l_small[int.Parse(_sID[_sID.Length - 1].ToString()) - 1];
+	}
+	public Texture2D GetCharIcon(string _ID)
+	{
+		return GetCharIcon(_ID, null);
 	}
 	public Texture2D GetCharCircleIcon(string _ID, string _sID)
 	{

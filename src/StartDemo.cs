@@ -1,6 +1,5 @@
 using UnityEngine;
 using RENMEZA.InfoC;
-using TouTiao;
 
 public class StartDemo : MonoBehaviour
 {

@@ -4,7 +4,6 @@ using System.Linq;
 
 using UnityEngine;
 
-using BriviRa;
 using Ixnonia;
 
 public class TestAnimObj : MonoBehaviour

@@ -1333,8 +1333,7 @@ public class TileViewController : MonoBehaviour {
                 newView.DoMerged();
             }
         }
-        // Shuffle undo snaps each recorded pair back to its from/to cells. Views' x and y are not
-        // changed here.
+        // Shuffle undo snaps each recorded pair back to its from/to cells.
         if(_stack.shf != null) {
             for(int i = _stack.shf.l_moves.Count - 1; i >= 0; i--) {
                 MoveEventInfo move = _stack.shf.l_moves[i];
@@ -1343,9 +1342,11 @@ public class TileViewController : MonoBehaviour {
 
                 if(fromView != null) {
                     fromView.transform.position = trans_tile(move.fromX, move.fromY).position;
+                    fromView.x = move.fromX; fromView.y = move.fromY;
                 }
                 if(toView != null) {
                     toView.transform.position = trans_tile(move.toX, move.toY).position;
+                    toView.x = move.toX; toView.y = move.toY;
                 }
                 tileViews[move.fromX, move.fromY] = fromView;
                 tileViews[move.toX, move.toY] = toView;
@@ -1632,8 +1633,8 @@ public class TileViewController : MonoBehaviour {
     /// </summary>
     public void RemoveAllTiles()
     {
-        for(int i = 0; i < size_x - 1; i++) {
-            for(int j = 0; j < size_y - 1; j++) {
+        for(int i = 0; i < size_x; i++) {
+            for(int j = 0; j < size_y; j++) {
                 tileViews[i, j] = null;
             }
         }
@@ -2513,7 +2514,7 @@ public class TileViewController : MonoBehaviour {
             }
         }
 
-        for(int i = 0; i < size_x * size_y; i++) {
+        for(int i = 0; i < GameUtils.Tile2Int(size_x - 1, size_y - 1) + 1; i++) {
             if(_d_activeIndicatorsByTile.ContainsKey(i)) {
                 int key = i;
                 Vector2 v2 = GameUtils.Int2Tile(key);

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using I2.Loc;
 using Ixnonia;
 
 public class UIController : GenericMenuViewControllerEnum<UIView, UIBtn>
@@ -2221,4 +2220,37 @@ public class UIController : GenericMenuViewControllerEnum<UIView, UIBtn>
 		AudioSet.playSFX ("achievement_claim");
 	}
     #endregion
+	#region debug and view helpers
+	/// <summary>
+	/// Leaves the current screens for _view alone on the stack. b_saveData writes the game in
+	/// progress first; b_destroyLevel sends the board's tiles back to their pools.
+	/// </summary>
+	public void SwitchView (UIView _view, bool b_saveData, bool b_destroyLevel) {
+		if (b_saveData)
+			GameController.Instance.ForceSave ();
+		if (b_destroyLevel)
+			tileView.RemoveAllTiles ();
+		RemoveAllViews ();
+		AddViewOnTop (_view);
+	}
+	/// <summary>
+	/// Asked when Escape closes the about view: true when Settings is to come back (it is not on
+	/// top already). The Escape press is used up, so the returning Settings does not close on it.
+	/// </summary>
+	public bool checkSettingsCondationsBeforeEscape () {
+		b_pressedBack = false;
+		return currentViewEnum != UIView.Settings;
+	}
+	/// <summary>
+	/// IMGUI panel of GUIDebugTools: each achievement with its count and requirement.
+	/// </summary>
+	public void AchivementDebug (GUILayoutOption[] op) {
+		GUILayout.BeginVertical (op);
+		for (int i = 0; i < AchievementController.l_order.Length; i++) {
+			string _s = AchievementController.l_order[i];
+			GUILayout.Label (_s + ": " + AchievementController.Instance.GetCurrent (_s) + "/" + AchievementController.Instance.GetProfile (_s).i_req);
+		}
+		GUILayout.EndVertical ();
+	}
+	#endregion
 }

@@ -126,7 +126,7 @@ public class UIController_Global : MonoBehaviour
 		{
 			//Adde loading sceene
 			UIController.Instance.AddViewOnTop(UIView.Logging_In);
-			ThemeController.Instance.AddMPScene();
+			ThemeController.Instance.AddMPScene(0);
 		}
 		else
 			SwitchMP();

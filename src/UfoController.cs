@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using DoozyUI;
 using DG.Tweening;
 using Ixnonia;
 
@@ -354,5 +353,33 @@ public class UfoController : MonoBehaviour {
 				}
 			}
 		}
+	}
+
+	/// <summary>
+	/// IMGUI panel of GUIDebugTools: the countdown to the next flyer, and a button that shows it now.
+	/// </summary>
+	public void ShowUfoDebug(GUILayoutOption[] op)
+	{
+		GUILayout.BeginVertical(op);
+		GUILayout.Label("UFO " + f_elasped.ToString("0.0") + " / " + f_currentInterval.ToString("0.0"));
+		if (GUILayout.Button("Show UFO"))
+			ShowUFO();
+		GUILayout.EndVertical();
+	}
+
+	/// <summary>
+	/// IMGUI panel of GUIDebugTools: the current reward, and buttons that set the next one to gems
+	/// or to an ad reward.
+	/// </summary>
+	public void SingleUfoRewardDebug(GUILayoutOption[] op)
+	{
+		GUILayout.BeginVertical(op);
+		if (currentReward != null)
+			GUILayout.Label("gem " + currentReward.i_gem + " ad " + currentReward.b_ad + " iap " + currentReward.b_iap);
+		if (GUILayout.Button("Gem"))
+			SetRewardAsGem();
+		if (GUILayout.Button("AD"))
+			SetRewardAsAD();
+		GUILayout.EndVertical();
 	}
 }

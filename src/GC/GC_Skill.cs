@@ -418,6 +418,7 @@ namespace GC {
                 {
                     // Each merge in this move that reaches the configured level lowers every
                     // opponent stone by one step.
+                    if (!_mvArg._moves[j].b_merged) continue;
                     if (_mvArg._moves[j].toLevel >= DebugSettings.Instance.i_surv_building2stone_reduce_lvl)
                     {
                         reduceTimes++;

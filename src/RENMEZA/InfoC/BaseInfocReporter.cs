@@ -103,6 +103,6 @@ namespace RENMEZA.InfoC
         /// <param name="args">Arguments.</param>
         public abstract void InfocEvent(string eventName, params object[] args);
 
-        public abstract void InitPriviFenSDK();
+        public abstract void InitCMPlaySDK();
     }
 }

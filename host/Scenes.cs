@@ -1,0 +1,208 @@
+// The scenes the code loads by name, declared as the project's components at their root with the few
+// settings the scenes gave them. Loading one creates these objects; the engine stand-in then fills every
+// other still-empty object field with the scene's one instance of that type or a blank placeholder.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+public static class Scenes
+{
+    /// <summary>The first scene: InitializationController.Start begins the program from it.</summary>
+    public const string First = "init";
+
+    public static void DeclareAll()
+    {
+        UnityHost.DeclareScene(First, BuildFirst);
+        UnityHost.DeclareScene("start", BuildStart);
+        foreach (string theme in new[] { "US", "RU", "UK", "HK", "FR" })
+        {
+            string t = theme;
+            UnityHost.DeclareScene("game_" + t, () => BuildTheme(t, false));
+            UnityHost.DeclareScene("game_" + t + "_MP", () => BuildTheme(t, true));
+        }
+    }
+
+    // ---- first scene: the start-up chain and the managers that live for the whole run ----
+    static void BuildFirst()
+    {
+        Kept<InitializationController>();
+        PlatformSettings ps = Kept<PlatformSettings>();
+        ps.platformInfo = PlatformInfo.Defaults();
+        ps.currentBundleID = ps.platformInfo[0].bundleID;
+        Kept<PlayerDataController>();
+        Kept<ClientServerController>().b_dryRun = true; // the game's HTTP server is not here: its own dry-run switch
+        Kept<TimeController>();
+        Kept<ResourceController>().l_themes = Themes();
+        Kept<FBController>();
+        Kept<SessionController>();
+    }
+
+    // ---- "start": the global UI (title, top bar, settings, shop, theme picker) and the theme loader ----
+    static void BuildStart()
+    {
+        Add<Camera>("UICamera").gameObject.AddComponent<UICamera>();
+        UIController_Global g = Add<UIController_Global>("UIController_Global");
+        g.viewController = g.gameObject.AddComponent<GenericMenuViewController>();
+        ViewMap.Apply(g.viewController, true);
+        Screens(g.viewController, true);
+        Add<ThemeController>("ThemeController");
+        Add<BannerViewController>("BannerViewController");
+        Add<GlobalBGComponent>("GlobalBG");
+    }
+
+    // ---- "game_<theme>" and "game_<theme>_MP": the board, the game and its screens ----
+    static void BuildTheme(string theme, bool mp)
+    {
+        UIController ui = Add<UIController>("UIController");
+        ui.viewController = ui.gameObject.AddComponent<GenericMenuViewController>();
+        ViewMap.Apply(ui.viewController, false);
+        Dictionary<string, GenericMenuViewComponent> screens = Screens(ui.viewController, false);
+        ui.comp_ufo_gem = (UFOGemComponent)screens["UFO_Gem"];
+        ui.comp_daily_reward = (UFOGemComponent)screens["Daily_Reward"];
+        var wheel = (WheelComponent)screens["Wheel"];
+        Editor(wheel.gameObject, () => wheel.wheel.trans_wheel = wheel.wheel.transform);
+
+        Add<GameController>("GameController");
+        Add<InputController>("InputController");
+        Add<EffectsController>("EffectsController");
+        Add<UfoController>("UfoController");
+        Add<CMShopBuildingController>("CMShopBuildingController");
+        Add<PassViewController>("PassViewController");
+        Add<EnergyController>("EnergyController");
+        ViewController view = Add<ViewController>("ViewController");
+        view.tileView_self = Board<TileViewController>("Board", theme);
+        if (mp)
+        {
+            Add<UIController_MP>("UIController_MP");
+            GameObject pun = new GameObject("PUNConnection");
+            pun.AddComponent<PUNConnection>();
+            pun.AddComponent<PUNConnectionTester>();
+            view.l_tileView_ghost = new List<TileViewController_Ghost>();
+            for (int i = 1; i <= 3; i++) view.l_tileView_ghost.Add(GhostBoard("Ghost" + i));
+        }
+    }
+
+    /// <summary>The screen components of one controller, from ViewMap, each with its own tween groups.</summary>
+    static Dictionary<string, GenericMenuViewComponent> Screens(GenericMenuViewController c, bool global)
+    {
+        var made = new Dictionary<string, GenericMenuViewComponent>();
+        foreach (var e in ViewMap.components.Where(x => x.global == global))
+        {
+            Type t = typeof(GenericMenuViewComponent).Assembly.GetType(e.cls);
+            var go = new GameObject(e.type);
+            go.transform.SetParent(c.transform, false);
+            var comp = (GenericMenuViewComponent)go.AddComponent(t);
+            comp.menuViewComponentType = e.type;
+            comp.anim = Child<UITweenerAnimation>(go, "anim");
+            c.l_allMenuViewComponents.Add(comp);
+            made[e.type] = comp;
+        }
+        return made;
+    }
+
+    /// <summary>A board view with its own prefabs; the editor's "Fill pools" step fills its pools once the fields are set.</summary>
+    static T Board<T>(string name, string theme) where T : TileViewController
+    {
+        T b = Add<T>(name);
+        GameObject prefabs = Child<Transform>(b.gameObject, "prefabs").gameObject;
+        prefabs.SetActive(false);
+        b.prefab_tile_building = Child<TileView>(prefabs, "building");
+        b.prefab_tile_base = Child<TileView>(prefabs, "base");
+        b.prefab_tile_stone = Child<TileView>(prefabs, "stone");
+        b.prefab_tile_diamond = Child<TileView>(prefabs, "diamond");
+        b.prefab_tile_bomb = Child<TileView>(prefabs, "bomb");
+        b.prefab_tile_indicator = Child<TileView>(prefabs, "indicator");
+        b.prefab_tile_selector = Child<TileSelectorView>(prefabs, "selector");
+        b.trans_tiles = new List<Transform>();
+        for (int i = 0; i < 25; i++) b.trans_tiles.Add(Child<Transform>(b.gameObject, "tile" + i));
+        b.size_x = b.size_y = 5;
+        Editor(b.gameObject, () => Menu(b, "Fill pools"));
+        return b;
+    }
+
+    /// <summary>An opponent's 4x4 board view, its pools filled as the scene held them.</summary>
+    static TileViewController_Ghost GhostBoard(string name)
+    {
+        TileViewController_Ghost g = Add<TileViewController_Ghost>(name);
+        g.trans_tiles = new List<Transform>();
+        for (int i = 0; i < 16; i++) g.trans_tiles.Add(Child<Transform>(g.gameObject, "tile" + i));
+        g.pool_buildings = Pool(g.gameObject, "buildings", 16);
+        g.pool_stones = Pool(g.gameObject, "stones", 16);
+        g.pool_diamonds = Pool(g.gameObject, "diamonds", 16);
+        g.pool_bombs = Pool(g.gameObject, "bombs", 16);
+        return g;
+    }
+
+    static TileViewController.TileViewPool Pool(GameObject owner, string name, int n)
+    {
+        GameObject parent = Child<Transform>(owner, name).gameObject;
+        var pool = new TileViewController.TileViewPool { parent = parent.transform, items = new List<TileView>() };
+        for (int i = 0; i < n; i++) pool.items.Add(Child<TileView>(parent, name + i));
+        return pool;
+    }
+
+    // ---- scene data ----
+    static List<ResourceController.ThemeEntry> Themes()
+    {
+        return new[] { "US", "RU", "UK", "HK", "FR" }.Select(t => new ResourceController.ThemeEntry
+        {
+            s_ID = t,
+            l_tile = Sprites(t + "_tile", 20), l_building = Sprites(t + "_building", 20), l_light = Sprites(t + "_light", 20),
+            tile_empty = Blank(t + "_empty"), tile_empty2 = Blank(t + "_empty2"),
+            l_spr_stone = Sprites("stone", 5), l_spr_bomb = Sprites("bomb", 5),
+            l_spr_indicator_highlight = Sprites("highlight", 5), l_spr_indicator_tag = Sprites("tag", 5),
+            color_gem_trail = Color.white, spr_star = Blank("star"),
+        }).ToList();
+    }
+
+    static List<Sprite> Sprites(string name, int n) =>
+        Enumerable.Range(0, n).Select(i => Blank(name + i)).ToList();
+
+    // Missing art is a blank placeholder.
+    static Sprite Blank(string name)
+    {
+        Sprite s = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero);
+        s.name = name;
+        return s;
+    }
+
+    // ---- building blocks ----
+    static T Add<T>(string name) where T : Component
+    {
+        var go = new GameObject(name);
+        return go.GetComponent<T>() ?? go.AddComponent<T>();
+    }
+
+    static T Kept<T>() where T : Component
+    {
+        T c = Add<T>(typeof(T).Name);
+        UnityEngine.Object.DontDestroyOnLoad(c.gameObject);
+        return c;
+    }
+
+    static T Child<T>(GameObject parent, string name) where T : Component
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go.GetComponent<T>() ?? go.AddComponent<T>();
+    }
+
+    /// <summary>Runs an editor step (what the scene's author did with a context menu) once the loaded fields are filled.</summary>
+    static void Editor(GameObject on, Action step) => on.AddComponent<EditorStep>().step = step;
+
+    static void Menu(object target, string menu)
+    {
+        MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+            .First(x => x.GetCustomAttributes(typeof(ContextMenu), true).Cast<ContextMenu>().Any(a => a.menuItem == menu));
+        m.Invoke(target, null);
+    }
+}
+
+/// <summary>Host side: one step of the scene's building, run when the loaded scene wakes up.</summary>
+public class EditorStep : MonoBehaviour
+{
+    public Action step;
+    void Awake() { step(); }
+}
