@@ -73,6 +73,7 @@ public static class Scenes
         Add<EnergyController>("EnergyController");
         ViewController view = Add<ViewController>("ViewController");
         view.tileView_self = Board<TileViewController>("Board", theme);
+        view.tileView_self.sky = Environment(view.tileView_self);
         if (mp)
         {
             Add<UIController_MP>("UIController_MP");
@@ -117,8 +118,10 @@ public static class Scenes
         b.prefab_tile_selector = Child<TileSelectorView>(prefabs, "selector");
         b.trans_tiles = new List<Transform>();
         for (int i = 0; i < 25; i++) b.trans_tiles.Add(Child<Transform>(b.gameObject, "tile" + i));
+        b.prefab_tile_indicator_tag = Child<ItemDropIndicator_Tag>(prefabs, "tag");
+        b.prefab_tile_indicator_hightlight = Child<ItemDropIndicator_Highlight>(prefabs, "highlight");
         b.size_x = b.size_y = 5;
-        Editor(b.gameObject, () => Menu(b, "Fill pools"));
+        Editor(b.gameObject, () => { Menu(b, "Fill pools"); Menu(b, "Fill pools indicators"); });
         return b;
     }
 
@@ -142,6 +145,64 @@ public static class Scenes
         for (int i = 0; i < n; i++) pool.items.Add(Child<TileView>(parent, name + i));
         return pool;
     }
+
+    /// <summary>The day-night sky over the board, its night lights and clouds, and the seasons and weather.</summary>
+    static UIGradientAnimation Environment(TileViewController board)
+    {
+        GameObject goSky = new GameObject("sky");
+        TweenValue twn = goSky.AddComponent<TweenValue>();
+        twn.style = UITweener.Style.Loop;
+        UIGradientAnimation sky = goSky.AddComponent<UIGradientAnimation>();
+        sky.twn = twn;
+        twn.onUpdate.Add(new EventDelegate(sky.UpdateValue));
+        sky.curve = AnimationCurve.Linear(0, 0, 1, 1);
+        Color morning = new Color(1f, .85f, .7f), day = Color.white, dusk = new Color(1f, .6f, .4f), night = new Color(.3f, .35f, .6f);
+        sky.tints = new List<Color> { morning, day, dusk, night, morning };
+        sky.tints_tile = new List<Color>(sky.tints);
+        sky.tints_tile_android = new List<Color>(sky.tints);
+        sky.cloudTints_front = new List<Color>(sky.tints);
+        sky.centers = Enumerable.Repeat(new Vector2(0, .5f), 5).ToList();
+        UITexture tex = Child<UITexture>(goSky, "sky_texture");
+        tex.material = new Material(Shader.Find("Sky/Gradient"));
+        sky.tex_sky = sky.tex_sky_gradient = tex.gameObject.AddComponent<SkyGradientTexture>();
+        GameObject canvas = Child<Transform>(goSky, "sky_canvas").gameObject;
+        canvas.SetActive(false);
+        sky.tex_sky_canvas = canvas.AddComponent<SkyCanvasTexture>();
+        TileLightSchedules sch = goSky.AddComponent<TileLightSchedules>();
+        sch.l_lightSch = new List<TileLightSchedule> { new TileLightSchedule { range_night_start = Range(2.5f, 3f), range_night_end = Range(4f, 4.5f) } };
+        sch.d_sky = sky;
+        sch.d_tile = board;
+        CloudAnimation clouds = goSky.AddComponent<CloudAnimation>();
+        clouds.sky = sky;
+
+        EnvironmentController env = Add<EnvironmentController>("environment");
+        env.sky = sky;
+        env.timeZone = new EnvironmentController_Base.TimeZoneRange
+        {
+            range_morning = Range(0f, 1.5f), range_dusk = Range(1.5f, 2.5f), range_night = Range(2.5f, 3.5f), range_morning_after_night = Range(3.5f, 4f)
+        };
+        Transform t = env.transform;
+        env.spring = new EnvironmentController.Spring { ps = Particles("spring", t, true) };
+        env.summer = new EnvironmentController.Summer { ps = Particles("summer", t, false) };
+        env.summerDay = new EnvironmentController.SummerDay { ps = Particles("summerDay", t, true) };
+        env.autumn = new EnvironmentController.Autumn { ps = Particles("autumn", t, true) };
+        env.winter = new EnvironmentController.Winter { ps = Particles("winter", t, true) };
+        env.rain = new EnvironmentController.Rain { ps = Particles("rain", t, true) };
+        env.star = new EnvironmentController.Star { ps = Particles("star", t, false) };
+        Add<FrameRateController>("FrameRateController");
+        Add<QualityController>("QualityController");
+        return sky;
+    }
+
+    // Seasonal particles tint their material's _Panel through a UIUnityRenderer.
+    static ParticleSystem Particles(string name, Transform parent, bool tinted)
+    {
+        ParticleSystem ps = Child<ParticleSystem>(parent.gameObject, name);
+        if (tinted) ps.gameObject.AddComponent<UIUnityRenderer>().material = new Material(Shader.Find("Unlit/Particles"));
+        return ps;
+    }
+
+    static Range_Float Range(float from, float to) => new Range_Float { from = from, to = to };
 
     // ---- scene data ----
     static List<ResourceController.ThemeEntry> Themes()

@@ -347,11 +347,32 @@ namespace UnityEngine
                 int depth = s_depth.TryGetValue(c, out var d) ? d : 0;
                 foreach (var f in Clone.SerializedFields(c.GetType(), true))
                 {
-                    if (f.GetValue(c) != null) continue;
                     var ft = f.FieldType;
-                    object v = typeof(Object).IsAssignableFrom(ft) ? ObjectFor(c, f.Name, ft, depth) : NewSerialized(ft, 0);
-                    if (v != null) f.SetValue(c, v);
+                    object v = f.GetValue(c);
+                    if (v == null)
+                    {
+                        v = typeof(Object).IsAssignableFrom(ft) ? ObjectFor(c, f.Name, ft, depth) : NewSerialized(ft, 0);
+                        if (v != null) f.SetValue(c, v);
+                    }
+                    if (!typeof(Object).IsAssignableFrom(ft)) FillNested(c, v, depth, 0);
                 }
+            }
+        }
+
+        // The object fields of the component's [Serializable] plain members are scene references too.
+        static void FillNested(Component c, object o, int depth, int nest)
+        {
+            if (o == null || nest > 3 || o is string || o is IList) return;
+            Type t = o.GetType();
+            if (t.IsValueType || !Clone.Serializable(t)) return;
+            foreach (var f in Clone.SerializedFields(t, true))
+            {
+                object v = f.GetValue(o);
+                if (typeof(Object).IsAssignableFrom(f.FieldType))
+                {
+                    if (v == null && (v = ObjectFor(c, f.Name, f.FieldType, depth)) != null) f.SetValue(o, v);
+                }
+                else FillNested(c, v, depth, nest + 1);
             }
         }
 
