@@ -122,16 +122,36 @@ public class HostSession
             }
             sb.AppendLine();
         }
+        object env = Static("EnvironmentController_Base", "Instance"); // the theme scene's sky and environment, and the lit buildings
+        if (env != null) sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "environment: sky={0:0.00} time={1} season={2}{3} weather={4} lit={5}", Member(Member(env, "sky"), "current"), Member(env, "currentTimeOfDay"), Member(env, "currentSeason"), (bool)Member(env, "b_season_active") ? "" : "(hidden)", Member(env, "currentWeather"), Live("TileView").Count(t => t.gameObject.activeInHierarchy && (bool)Member(t, "b_showingNight"))));
         object map = Member(Member(Member(Static("GameController", "Instance"), "gc_tileMap"), "self_tileMap"), "ll_tiles");
         if (map is IList cols && cols.Count > 0)
         {
             int sx = cols.Count, sy = ((IList)cols[0]).Count;
-            sb.AppendLine("board (y down, x across; level, 0 empty):");
+            sb.AppendLine("board (top row y max, x across from 0; level, 0 empty; UP slides to the top row, RIGHT to the right column):");
             for (int y = sy - 1; y >= 0; y--)
             {
                 var row = new List<string>();
                 for (int x = 0; x < sx; x++) row.Add(Convert.ToString(Member(((IList)cols[x])[y], "level")).PadLeft(4));
                 sb.AppendLine(string.Join("", row));
+            }
+            // The board view's tiles by cell: level, or "-" for none; "?" after one that is not drawn at that cell.
+            object board = Member(Static("ViewController", "Instance"), "tileView_self");
+            if (Member(board, "tileViews") is Array tv)
+            {
+                sb.AppendLine("view (same layout; on screen +x is up-right, +y up-left):");
+                for (int y = sy - 1; y >= 0; y--)
+                {
+                    var row = new List<string>();
+                    for (int x = 0; x < sx; x++)
+                    {
+                        var t = tv.GetValue(x, y) as Component;
+                        var at = (Transform)board.GetType().GetMethod("trans_tile").Invoke(board, new object[] { x, y });
+                        bool there = t != null && t.gameObject.activeInHierarchy && Vector3.Distance(t.transform.position, at.position) < 0.01f;
+                        row.Add(t == null ? "-".PadLeft(4) : (Convert.ToString(Member(t, "i_lvl")) + (there ? "" : "?")).PadLeft(4));
+                    }
+                    sb.AppendLine(string.Join("", row));
+                }
             }
         }
         return sb.ToString();

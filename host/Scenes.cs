@@ -7,7 +7,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
-public static class Scenes
+public static partial class Scenes
 {
     /// <summary>The first scene: InitializationController.Start begins the program from it.</summary>
     public const string First = "init";
@@ -33,8 +33,10 @@ public static class Scenes
         ps.currentBundleID = ps.platformInfo[0].bundleID;
         Kept<PlayerDataController>();
         Kept<ClientServerController>().b_dryRun = true; // the game's HTTP server is not here: its own dry-run switch
-        Kept<TimeController>();
-        Kept<ResourceController>().l_themes = Themes();
+        ResourceController res = Kept<ResourceController>();
+        res.l_themes = Themes();
+        res.l_spr_rocket = Sprites("rocket", 4); // one a seat (i_index 1..4)
+        res.l_spr_rocket_big = Sprites("rocket_big", 4);
         Kept<FBController>();
         Kept<SessionController>();
     }
@@ -46,7 +48,7 @@ public static class Scenes
         UIController_Global g = Add<UIController_Global>("UIController_Global");
         g.viewController = g.gameObject.AddComponent<GenericMenuViewController>();
         ViewMap.Apply(g.viewController, true);
-        Screens(g.viewController, true);
+        GlobalScreens(Screens(g.viewController, true));
         Add<ThemeController>("ThemeController");
         Add<BannerViewController>("BannerViewController");
         Add<GlobalBGComponent>("GlobalBG");
@@ -61,19 +63,23 @@ public static class Scenes
         Dictionary<string, GenericMenuViewComponent> screens = Screens(ui.viewController, false);
         ui.comp_ufo_gem = (UFOGemComponent)screens["UFO_Gem"];
         ui.comp_daily_reward = (UFOGemComponent)screens["Daily_Reward"];
+        MenuScreens(screens);
         var wheel = (WheelComponent)screens["Wheel"];
         Editor(wheel.gameObject, () => wheel.wheel.trans_wheel = wheel.wheel.transform);
 
         Add<GameController>("GameController");
         Add<InputController>("InputController");
-        Add<EffectsController>("EffectsController");
-        Add<UfoController>("UfoController");
+        Effects(Add<EffectsController>("EffectsController"));
+        UfoController ufo = Add<UfoController>("UfoController");
         Add<CMShopBuildingController>("CMShopBuildingController");
         Add<PassViewController>("PassViewController");
         Add<EnergyController>("EnergyController");
         ViewController view = Add<ViewController>("ViewController");
         view.tileView_self = Board<TileViewController>("Board", theme);
         view.tileView_self.sky = Environment(view.tileView_self);
+        GameScreen((GameComponent)screens["Game"], view.tileView_self);
+        EndScreens((GameOverComponent)screens["GameOver"], (ResultComponent)screens["Result"]);
+        PopupScreens(ui, screens, ufo);
         if (mp)
         {
             Add<UIController_MP>("UIController_MP");
@@ -118,6 +124,9 @@ public static class Scenes
         b.prefab_tile_selector = Child<TileSelectorView>(prefabs, "selector");
         b.trans_tiles = new List<Transform>();
         for (int i = 0; i < 25; i++) b.trans_tiles.Add(Child<Transform>(b.gameObject, "tile" + i));
+        for (int i = 0; i < 25; i++) b.trans_tiles[i].localPosition = new Vector3(i % 5 - i / 5, i % 5 + i / 5, 0) * 100f; // cell (x, y) = tile[y*5+x], turned 45 degrees: +x up-right, +y up-left
+        TileViewController_Ghost noGhost = Child<TileViewController_Ghost>(prefabs, "no_ghost"); // a tile of this board has no ghost board (stays inactive)
+        foreach (TileView t in new[] { b.prefab_tile_building, b.prefab_tile_stone, b.prefab_tile_diamond, b.prefab_tile_bomb }) TilePrefab(t, b, noGhost);
         b.prefab_tile_indicator_tag = Child<ItemDropIndicator_Tag>(prefabs, "tag");
         b.prefab_tile_indicator_hightlight = Child<ItemDropIndicator_Highlight>(prefabs, "highlight");
         b.size_x = b.size_y = 5;
@@ -169,9 +178,11 @@ public static class Scenes
         canvas.SetActive(false);
         sky.tex_sky_canvas = canvas.AddComponent<SkyCanvasTexture>();
         TileLightSchedules sch = goSky.AddComponent<TileLightSchedules>();
-        sch.l_lightSch = new List<TileLightSchedule> { new TileLightSchedule { range_night_start = Range(2.5f, 3f), range_night_end = Range(4f, 4.5f) } };
+        sch.l_lightSch = new List<TileLightSchedule> { new TileLightSchedule { range_night_start = Range(2.5f, 3f), range_night_end = Range(3.5f, 3.9f) } };
         sch.d_sky = sky;
         sch.d_tile = board;
+        board.range_night_start = Range(2.5f, 3f); // the window of the levels past the schedules
+        board.range_night_end = Range(3.5f, 3.9f);
         CloudAnimation clouds = goSky.AddComponent<CloudAnimation>();
         clouds.sky = sky;
 

@@ -136,8 +136,6 @@ public class BuildShopCellData
             AnalyticsController.LogEvent($"Shop_buy_lv{level}_{_buyCount}" +
             $"  get from {(isAd ? "ad" : "coins")}");
         }
-        // The count rises here and again at the end, so each purchase adds two to buyCount and
-        // raises the price by countModify squared.
         _buyCount++;
 
         var gc = GameController.Instance;
@@ -152,9 +150,6 @@ public class BuildShopCellData
 
         // Listeners of OnCreate get the tile changes gathered by AddTile.
         Ixnonia.Utils.Callback(GameController.OnCreate, createEvent);
-
-
-        _buyCount++;
     }
 
     internal void Init(int startBuildLevel,

@@ -398,6 +398,8 @@ public class ShopComponent : GenericMenuViewComponent
 				i_current = KeyboardMatrix.Any (l_btns, l_mats);
 			}
 		} else {
+			UIScrollView scroll = useNewVerison ? scroll_new : this.scroll;
+			UITable table = useNewVerison ? table_new : this.table;
 			//navigation
 			if(Input.GetKeyDown(KeyCode.UpArrow)){
 				i_current = KeyboardMatrix.Up (i_current, l_btns, l_mats);

@@ -1236,6 +1236,7 @@ public class TileViewController : MonoBehaviour {
             for(int i = _stack.cre.l_creates.Count - 1; i >= 0; i--) {
                 CreateEventInfo info = _stack.cre.l_creates[i];
                 TileView item = d_tileViews[info.ID];
+                tileViews[info.x, info.y] = null;
                 Sequence s = DG.Tweening.DOTween.Sequence().SetId("tiles");
                 s.AppendInterval(item.DoCreate());
                 s.AppendCallback(() => {
@@ -1255,6 +1256,7 @@ public class TileViewController : MonoBehaviour {
             for(int k = _stack.mov.l_creates.Count - 1; k >= 0; k--) {
                 CreateEventInfo info = _stack.mov.l_creates[k];
                 TileView _tile = d_tileViews[info.ID];
+                tileViews[info.x, info.y] = null;
                 Sequence s = DG.Tweening.DOTween.Sequence().SetId("tiles");
                 s.AppendInterval(_tile.DoCreate());
                 s.AppendCallback(() => {

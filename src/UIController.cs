@@ -194,8 +194,9 @@ public class UIController : GenericMenuViewControllerEnum<UIView, UIBtn>
 	public void Title_Theme_Sale () {
 		string s = "US";
 		for(int i = 0; i < GameSettings.themes.Count; i++) {
-			if(PriceController.Instance.IsThemeOnSale_IAP(GameSettings.themes[i])){
+			if(!PlayerData.Instance.IsThemeUnlocked(GameSettings.themes[i]) && PriceController.Instance.IsThemeOnSale_IAP(GameSettings.themes[i])){
 				s = GameSettings.themes[i];
+				break;
 			}
 		}
 		comp_theme.Init(s);
@@ -401,8 +402,6 @@ public class UIController : GenericMenuViewControllerEnum<UIView, UIBtn>
 			AdsController.Instance.ShowIncentivizedAd (delegate {
 				RemoveViewOnTop ();
 				viewController.OnTweenCompletion (delegate {
-					PlayerData.Instance.i_headstart_dc++;
-					PlayerData.Instance.i_headstart++;
 					PlayerData.Instance.d_doubleCoin = TimeController.Instance.d_currentTime + GameSettings.Instance.i_headstart_dc_min * 60;
 					// update top
 					comp_game.UpdateDCoin ();
@@ -424,8 +423,6 @@ public class UIController : GenericMenuViewControllerEnum<UIView, UIBtn>
 			AdsController.Instance.ShowIncentivizedAd (delegate {
 				RemoveViewOnTop ();
 				viewController.OnTweenCompletion (delegate {
-					PlayerData.Instance.i_headstart_b++;
-					PlayerData.Instance.i_headstart++;
 					Game_Headstart_Upgrade_Execute(bldg);
 					// update bundle
 					Game_Headstart_Recommend(false, true);
@@ -664,10 +661,10 @@ public class UIController : GenericMenuViewControllerEnum<UIView, UIBtn>
 		AnalyticsController.LogEvent ("continue_yes");
         if (AdsController.Instance.CanShowIncentivizedAd())
         {
-            if (f_shop_watchAd_invalidateTimer > 0)
+            if (f_game_continue_invalidateTimer > 0)
                 return;
             
-            f_shop_watchAd_invalidateTimer = 1f;
+            f_game_continue_invalidateTimer = 1f;
 
             AdsController.Instance.ShowIncentivizedAd(Game_Clicked_Continue_Finish_Log);
         }else {
@@ -1226,16 +1223,16 @@ public class UIController : GenericMenuViewControllerEnum<UIView, UIBtn>
 		AnalyticsController.LogEvent ("no_more_gems");
 		comp_popup_gem.Init (Localization.Get ("ask_watch_ads_buy_item"), _gem, Localization.Get ("cancel"), delegate {
 			// invalidate
-			if (comp_ufo_gem.f_invalidateTimer > 0)
+			if (comp_popup_gem.f_invalidateTimer > 0)
 				return;
-			comp_ufo_gem.f_invalidateTimer = 1f;
+			comp_popup_gem.f_invalidateTimer = 1f;
 			AnalyticsController.LogEvent ("no_more_gems_ad");
 			AdsController.Instance.ShowIncentivizedAd (delegate {
 				AnalyticsController.LogEvent ("no_more_gems_get");
 				PlayerData.Instance.i_coins += GameSettings.Instance.i_adsReward;
                 PlayerData.SaveAndWrite();
 				HaltGemUpdate();
-				NewGemPopup (_gem, Localization.Get ("got_gems"), Localization.Get ("confirm"), delegate {
+				NewGemPopup (GameSettings.Instance.i_adsReward, Localization.Get ("got_gems"), Localization.Get ("confirm"), delegate {
 					RemoveAllViews(UIView.Popup_Gem);
 					DOGemTrail(comp_popup_gem.btn_ok.transform.position);
 					// continue
@@ -1426,7 +1423,7 @@ public class UIController : GenericMenuViewControllerEnum<UIView, UIBtn>
       
         for (int i = 0; i < l_chances.Count; i++)
         {
-            if (l_chances[i].reward == UFOReward.coin 
+            if (l_chances[i].reward == UFOReward.gem_30 
                 || l_chances[i].reward == UFOReward.gem_40 
                 || l_chances[i].reward == UFOReward.gem_50
 				|| l_chances[i].reward == UFOReward.gem_1000
@@ -1534,7 +1531,7 @@ public class UIController : GenericMenuViewControllerEnum<UIView, UIBtn>
                         RemoveViewOnTop();
                     }
             );
-        }else if(_reward == UFOReward.coin
+        }else if(_reward == UFOReward.gem_30
                 || _reward == UFOReward.gem_40
                 || _reward == UFOReward.gem_50
                 || _reward == UFOReward.gem_1000
@@ -1632,7 +1629,7 @@ public class UIController : GenericMenuViewControllerEnum<UIView, UIBtn>
 			PlayerData.Instance.d_dailyReward = DailyRewardController.Instance.GetNextDailyRewardTime ();
 			DailyRewardController.Instance.RefreshDailyReward ();
             PlayerData.SaveAndWrite();
-			DOGemTrail (comp_ufo_gem.lbl_coins.transform.position);
+			DOGemTrail (comp_daily_reward.lbl_coins.transform.position);
 
 		});
 		AddViewOnTop (UIView.Daily_Reward, HasPopupAtTop (), false);

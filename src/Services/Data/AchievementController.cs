@@ -94,6 +94,7 @@ public class AchievementController
         if (b_inited)
             return;
         b_inited = true;
+        Debug.Log("Achievements - counting, " + d_current.Count + " counters saved");
         TileViewController.OnMerge += (_t, _lvl, _b) => {
             if (GameController.Instance.m_mode != GameMode.Survival && _lvl >= 3 && _lvl <= 16)
                 Add("a_s" + (_lvl - 2), 1);

@@ -32,6 +32,7 @@ public static class RemoteServiceController
                 d[k] = t.text;
         }
         FirebaseRemoteConfig.SetDefaults(d);
+        Debug.Log("Remote config defaults: " + string.Join(", ", d.Keys));
     }
 
     /// <summary>

@@ -28,12 +28,13 @@ public class TimeController : MonoBehaviour
     public bool b_isAvailable;
 
     /// <summary>
-    /// Local time now.
+    /// Local time now: the device clock at start, advanced with the frames' real time.
     /// </summary>
     public DateTime currentTime
     {
-        get { return DateTime.Now; }
+        get { return dt_start.AddSeconds(Time.realtimeSinceStartup); }
     }
+    static readonly DateTime dt_start = DateTime.Now.AddSeconds(-Time.realtimeSinceStartup);
 
     /// <summary>
     /// Unix seconds now (the same instant as currentTime).
@@ -45,6 +46,7 @@ public class TimeController : MonoBehaviour
 
     public void Init()
     {
+        Debug.Log("Time - device clock " + currentTime);
         Refresh();
     }
 

@@ -91,7 +91,7 @@ public class IAPController : IStoreListener
     public IAPExtraInfo getExtraInfo(string _id)
     {
         InAppPurchaseInfo info = PlatformSettings.currentPlatform.getInAppPurchaseInfoByID(_id);
-        return new IAPExtraInfo { ID = _id, f_discount = info != null ? info.f_percent_off : 0f };
+        return new IAPExtraInfo { ID = _id, f_discount = info != null ? info.f_percent_off * 0.01f : 0f };
     }
 
     public bool HasBoughtAnyIAP()
