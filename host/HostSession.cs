@@ -152,6 +152,8 @@ public class HostSession
                     }
                     sb.AppendLine(string.Join("", row));
                 }
+                if (Member(board, "b_showingSelection") is bool picking && picking) // an item's cells, picked with the arrow keys
+                    sb.AppendLine("selecting cells (x, y): " + Member(board, "v2_selected_1") + " " + Member(board, "v2_selected_2"));
             }
         }
         return sb.ToString();
@@ -184,7 +186,9 @@ public class HostSession
 
     public static object Static(string typeName, string name)
     {
-        Type t = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(x => x != null);
+        // the game's types loaded beside this class first (a test may run a session on its own copies)
+        Type t = System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(HostSession).Assembly).Assemblies
+            .Concat(AppDomain.CurrentDomain.GetAssemblies()).Select(a => a.GetType(typeName)).FirstOrDefault(x => x != null);
         if (t == null) return null;
         const BindingFlags f = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;
         FieldInfo fi = t.GetField(name, f);

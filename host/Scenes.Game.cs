@@ -6,7 +6,6 @@ public static partial class Scenes
     /// <summary>The game screen: its board view, and the item buttons each with the collider its button carries.</summary>
     static void GameScreen(GameComponent game, TileViewController board)
     {
-        Add<Camera>("UICamera").gameObject.AddComponent<UICamera>(); // the theme scene's own UI camera (the start scene's is off)
         game.view = board;
         GameObject go = game.gameObject;
         game.twn_score = (game.lbl_score = Child<UILabel>(go, "lbl_score")).gameObject.AddComponent<TweenLabel>();
@@ -29,6 +28,18 @@ public static partial class Scenes
         game.go_desc_select = Child<Transform>(go, "go_desc_select").gameObject;
         game.spr_desc_select = Child<UISprite>(game.go_desc_select, "spr_desc_select");
         game.lbl_desc_select = Child<UILabel>(game.go_desc_select, "lbl_desc_select");
+    }
+
+    /// <summary>
+    /// The theme scene's cameras (the start scene's UI camera is off): the game camera and the UI camera, each taking
+    /// NGUI's input while it is on; the quality setting chooses which one draws the UI.
+    /// </summary>
+    static void Cameras(QualityController q)
+    {
+        q.cam_game = Add<Camera>("GameCamera");
+        q.cam_game.gameObject.AddComponent<UICamera>();
+        q.cam_UI = Add<Camera>("UICamera");
+        q.cam_UI.gameObject.AddComponent<UICamera>();
     }
 
     /// <summary>The game-over and result screens: each button draws its own sprite (the keyboard highlight).</summary>

@@ -16,6 +16,16 @@ public static partial class Scenes
         foreach (GenericMenuViewBtn b in new[] { start.btn_sp, start.btn_mp }) b.transform.SetParent(start.go_title.transform, false);
         foreach (GenericMenuViewBtn b in new[] { start.btn_sp_new, start.btn_sp_back, start.btn_sp_cont }) b.transform.SetParent(start.go_sp.transform, false);
 
+        // the top bar's buttons, each under the object that shows or hides it
+        var top = (TopComponent)screens["Top"];
+        top.go_gallery = Under(top.btn_gallery, "go_gallery");
+        top.go_settings = Under(top.btn_settings, "go_settings");
+        top.go_home = Under(top.btn_home, "go_home");
+        top.go_daily = Under(top.btn_daily, "go_daily");
+        top.go_ach = Under(top.btn_ach, "go_ach");
+        top.go_theme = Under(top.btn_theme, "go_theme");
+        top.go_themeSale = Under(top.btn_themeSale, "go_themeSale");
+
         var ach = (AchievementComponent)screens["Achievement"];
         ach.scroll_item = ScrollPanel(ach.gameObject, "scroll_item", UIScrollView.Movement.Vertical);
         ach.panel_item = ach.scroll_item.panel;
@@ -23,6 +33,11 @@ public static partial class Scenes
         ach.prefab_item = Child<AchievementItemView>(ach.gameObject, "prefab_item");
         ach.prefab_item.btn_reward = Button(ach.prefab_item.gameObject, "btn_reward");
         ach.prefab_item.btn_reward.gameObject.AddComponent<UIButtonColors>();
+
+        // the theme picker's button sets: the select button, and the buy buttons with their prices, each state under its own object
+        var theme = (ThemeComponent2)screens["Theme"];
+        theme.btnset = ThemeButtons(theme.gameObject, "btnset");
+        theme.btn_buyAll = ThemeButtons(theme.gameObject, "btn_buyAll");
 
         var shop = (ShopComponent)screens["IAP"];
         shop.useNewVerison = true;
@@ -70,6 +85,27 @@ public static partial class Scenes
         }
         gallery.l_buildingsPerRow = new List<int> { 4, 4, 4, 4 };
         info.btn_info = Child<UIButtonColors>(info.gameObject, "btn_info");
+    }
+
+    /// <summary>A new object in the button's place, holding the button.</summary>
+    static GameObject Under(Component btn, string name)
+    {
+        GameObject go = Child<Transform>(btn.transform.parent.gameObject, name).gameObject;
+        btn.transform.SetParent(go.transform, false);
+        return go;
+    }
+
+    static ThemeComponent_Btn ThemeButtons(GameObject parent, string name)
+    {
+        var t = Child<ThemeComponent_Btn>(parent, name);
+        t.go_select = Child<Transform>(t.gameObject, "go_select").gameObject;
+        t.btn_select = Button(t.go_select, "btn_select");
+        t.go_buy = Child<Transform>(t.gameObject, "go_buy").gameObject;
+        t.btn_iap = Button(t.go_buy, "btn_iap");
+        t.btn_coin = Button(t.go_buy, "btn_coin");
+        t.lbl_iap = Child<UILabel>(t.btn_iap.gameObject, "lbl_iap");
+        t.lbl_coin = Child<UILabel>(t.btn_coin.gameObject, "lbl_coin");
+        return t;
     }
 
     /// <summary>A button as the scenes made them: a collider to take the click and its sprite.</summary>

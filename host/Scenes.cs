@@ -37,6 +37,7 @@ public static partial class Scenes
         res.l_themes = Themes();
         res.l_spr_rocket = Sprites("rocket", 4); // one a seat (i_index 1..4)
         res.l_spr_rocket_big = Sprites("rocket_big", 4);
+        MPArt(res);
         Kept<FBController>();
         Kept<SessionController>();
     }
@@ -52,6 +53,10 @@ public static partial class Scenes
         Add<ThemeController>("ThemeController");
         Add<BannerViewController>("BannerViewController");
         Add<GlobalBGComponent>("GlobalBG");
+        // the room connection lives with the global UI: single-player paths (back to title, restore) disconnect it too
+        GameObject pun = new GameObject("PUNConnection");
+        pun.AddComponent<PUNConnection>();
+        pun.AddComponent<PUNConnectionTester>();
     }
 
     // ---- "game_<theme>" and "game_<theme>_MP": the board, the game and its screens ----
@@ -69,10 +74,11 @@ public static partial class Scenes
 
         Add<GameController>("GameController");
         Add<InputController>("InputController");
-        Effects(Add<EffectsController>("EffectsController"));
+        EffectsController fx = Add<EffectsController>("EffectsController");
+        Effects(fx);
         UfoController ufo = Add<UfoController>("UfoController");
         Add<CMShopBuildingController>("CMShopBuildingController");
-        Add<PassViewController>("PassViewController");
+        PassViewController pass = Add<PassViewController>("PassViewController");
         Add<EnergyController>("EnergyController");
         ViewController view = Add<ViewController>("ViewController");
         view.tileView_self = Board<TileViewController>("Board", theme);
@@ -83,9 +89,8 @@ public static partial class Scenes
         if (mp)
         {
             Add<UIController_MP>("UIController_MP");
-            GameObject pun = new GameObject("PUNConnection");
-            pun.AddComponent<PUNConnection>();
-            pun.AddComponent<PUNConnectionTester>();
+            MPScreens(screens);
+            MPBoardParts(fx.eff, pass, view.tileView_self);
             view.l_tileView_ghost = new List<TileViewController_Ghost>();
             for (int i = 1; i <= 3; i++) view.l_tileView_ghost.Add(GhostBoard("Ghost" + i));
         }
@@ -140,18 +145,20 @@ public static partial class Scenes
         TileViewController_Ghost g = Add<TileViewController_Ghost>(name);
         g.trans_tiles = new List<Transform>();
         for (int i = 0; i < 16; i++) g.trans_tiles.Add(Child<Transform>(g.gameObject, "tile" + i));
-        g.pool_buildings = Pool(g.gameObject, "buildings", 16);
-        g.pool_stones = Pool(g.gameObject, "stones", 16);
-        g.pool_diamonds = Pool(g.gameObject, "diamonds", 16);
-        g.pool_bombs = Pool(g.gameObject, "bombs", 16);
+        g.pool_buildings = Pool(g, "buildings", 16);
+        g.pool_stones = Pool(g, "stones", 16);
+        g.pool_diamonds = Pool(g, "diamonds", 16);
+        g.pool_bombs = Pool(g, "bombs", 16);
         return g;
     }
 
-    static TileViewController.TileViewPool Pool(GameObject owner, string name, int n)
+    static TileViewController.TileViewPool Pool(TileViewController_Ghost owner, string name, int n)
     {
-        GameObject parent = Child<Transform>(owner, name).gameObject;
+        GameObject parent = Child<Transform>(owner.gameObject, name).gameObject;
         var pool = new TileViewController.TileViewPool { parent = parent.transform, items = new List<TileView>() };
         for (int i = 0; i < n; i++) pool.items.Add(Child<TileView>(parent, name + i));
+        foreach (TileView t in pool.items) t.view_controller_ghost = owner;
+        if (name == "bombs") foreach (TileView t in pool.items) BombAnim(t);
         return pool;
     }
 
@@ -201,7 +208,7 @@ public static partial class Scenes
         env.rain = new EnvironmentController.Rain { ps = Particles("rain", t, true) };
         env.star = new EnvironmentController.Star { ps = Particles("star", t, false) };
         Add<FrameRateController>("FrameRateController");
-        Add<QualityController>("QualityController");
+        Cameras(Add<QualityController>("QualityController"));
         return sky;
     }
 

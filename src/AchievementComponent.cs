@@ -84,7 +84,7 @@ public class AchievementComponent : GenericMenuViewComponent {
       // Takes the l_order index, which differs from the grid row once any profile is skipped as
       // null.
       if (i_centerIndex == -1 && i_current >= prof.i_req)
-        i_centerIndex = i;
+        i_centerIndex = l_btns.Count;
       AchievementItemView v = Utils.InstantiateTo<AchievementItemView> (grid_item.transform, prefab_item, true);
       v.Refresh (prof);
       d_items[prof.s_key] = v;
@@ -102,7 +102,7 @@ public class AchievementComponent : GenericMenuViewComponent {
       AchievementProfile prof = AchievementController.Instance.GetProfile (AchievementController.l_order[i]);
       int i_current = AchievementController.Instance.GetCurrent (AchievementController.l_order[i]);
       if (prof == null) continue;
-      if (i_centerIndex == -1 && i_current >= prof.i_req) i_centerIndex = i;
+      if (i_centerIndex == -1 && i_current >= prof.i_req) i_centerIndex = l_btns.IndexOf (d_items[prof.s_key].btn_reward);
       // Assumes the same set of keys as the last FullReset; a key missing from d_items would throw
       // here.
       AchievementItemView v = d_items[prof.s_key];

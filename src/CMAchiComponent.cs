@@ -72,8 +72,7 @@ public class CMAchiComponent : GenericMenuViewComponent {
   }
 
   void _OnClickOK (GameObject go) {
-    // This logs true for the ad flag even on the OK path.
-    AnalyticsController.LogEvent (string.Format("Level_show_building  level : {0}  buildlevel:{1} show AD? : {2}", _level+1, _buildLevel, true));
+    AnalyticsController.LogEvent (string.Format("Level_show_building  level : {0}  buildlevel:{1} show AD? : {2}", _level+1, _buildLevel, false));
     Utils.Callback (_a_ok);
     
     UIController.Instance.RemoveAllViews (UIView.Popup_Gem);

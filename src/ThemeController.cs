@@ -165,6 +165,8 @@ public class ThemeController : MonoBehaviour
 
     // Unlike the MP path this stores the live list, not a copy.
     UIController.l_static_stacks = UIController.Instance.viewController.l_menuStack;
+    // The theme being left goes before the new one comes in.
+    if (trans_SP != null) Destroy(trans_SP.gameObject);
 
     SceneLoader.Instance.LoadScenesAdditive(() =>
     {

@@ -17,9 +17,11 @@ public class MoveRulesTests
     public MoveRulesTests()
     {
         UnityHost.Reset(Directory.CreateTempSubdirectory("rules-").FullName, 1);
+        foreach (var t in new[] { typeof(GameController), typeof(GC_Power) }) // no listeners left from another test's scenes
+            foreach (var f in t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public))
+                if (typeof(System.Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
         GameController.OnMove = e => moves.Add(e);
         GameController.OnDidNotMove = d => notMoved.Add(d);
-        GameController.OnStateChange = null;
         new GameObject("PlayerDataController").AddComponent<PlayerDataController>().data = new PlayerData();
         new GameObject("ThemeController").AddComponent<ThemeController>();
         gc = new GameObject("GameController").AddComponent<GameController>();

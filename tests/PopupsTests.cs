@@ -1,3 +1,7 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Loader;
 using System.Linq;
 using System.Text;
 using Xunit;
@@ -40,6 +44,7 @@ public class PopupsTests
         Assert.Contains("[lbl_reward=10]", Shown(output, 1));
         Assert.Contains("UIController views: [Game]", Shown(output, 2));
         Assert.Contains("lbl_coins=2010]", Shown(output, 2));
+        Assert.Contains("show AD? : False", output);
     }
 
     [Fact]
@@ -81,5 +86,78 @@ public class PopupsTests
         Assert.Contains("[lbl_msg=ask_watch_ads_buy_item] [lbl_gem=" + (800 - coins) + "]", Shown(output, 2));
         // the ad's 500 gems, not the shortfall
         Assert.Contains("[lbl_msg=got_gems] [lbl_gem=500]", Shown(output, 3));
+    }
+}
+
+/// <summary>
+/// The UFO's ad wheel and store offer, reached with the UFO's debug members through reflection: the next
+/// rewards are ads until the day's free wheels are spent, then "Show UFO" rolls flyers until one carries an
+/// offer. The session runs on its own copies of the game's assemblies (the game keeps static state).
+/// </summary>
+public class PopupsSessionTests
+{
+    sealed class Fresh : AssemblyLoadContext
+    {
+        public Fresh() : base("popups", true) { }
+        protected override Assembly Load(AssemblyName n)
+        {
+            string f = Path.Combine(AppContext.BaseDirectory, n.Name + ".dll");
+            return n.Name is "Host" or "Game" or "Stubs" && File.Exists(f) ? LoadFromAssemblyPath(f) : null;
+        }
+    }
+
+    Assembly game;
+    object session;
+
+    string Run(string line) => Log(() => session.GetType().GetMethod("Run").Invoke(session, new object[] { line }));
+    string Tap(string target) => Run("tap " + target);
+    object Ufo() => game.GetType("UfoController").GetProperty("Instance").GetValue(null);
+    object Call(string method) => Ufo().GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(Ufo(), null);
+    bool FlyerShown() => (bool)Ufo().GetType().GetField("go_ufo").GetValue(Ufo()).GetType().GetProperty("activeInHierarchy").GetValue(Ufo().GetType().GetField("go_ufo").GetValue(Ufo()));
+
+    // What the session prints while a runs.
+    static string Log(Action a)
+    {
+        var log = new StringWriter();
+        TextWriter stdout = Console.Out;
+        Console.SetOut(log);
+        try { a(); }
+        finally { Console.SetOut(stdout); }
+        return log.ToString();
+    }
+
+    [Fact]
+    public void UfoAdWheelOnceTheDaysFreeWheelsAreUsedThenAStoreOfferRefused()
+    {
+        Assembly host = new Fresh().LoadFromAssemblyName(new AssemblyName("Host"));
+        game = host.GetReferencedAssemblies().Where(n => n.Name == "Game").Select(n => AssemblyLoadContext.GetLoadContext(host).LoadFromAssemblyName(n)).First();
+        session = Activator.CreateInstance(host.GetType("HostSession"), HostRun.NewDataFolder(), 1);
+        foreach (string line in "wait 3\nkey Escape\nwait 1\ntap StartComponent.btn_sp\nwait 1\ntap PopupComponent.btn_yes\nwait 2".Split('\n')) Run(line);
+        Call("SetRewardAsAD");
+        string wheel = "";
+        for (int i = 0; i < 4 && !wheel.Contains("gift_watchAdsToSpin"); i++)
+        {
+            for (int t = 0; t < 140 && !FlyerShown(); t++) Run("wait 1");
+            Tap("GameComponent.btn_ufo");
+            wheel = Run("show");
+            Tap("WheelComponent.btn");
+            Run("wait 6");
+            Tap("WheelComponent.btn_no");
+        }
+        Assert.Contains("[lbl_msg=gift_watchAdsToSpin]", wheel);
+        string log = Tap("WheelComponent.btn_AD") + Run("wait 8");
+        Assert.Contains("LogEvent sp_ufo_ads_clicked", log);
+        // the spin after the ad ends on its reward, granted as an ad wheel's
+        Assert.Contains("Log: sp_ufo_ads_", log.Split("Log: _ads_ufo")[1]);
+
+        for (int i = 0; i < 200 && !true.Equals(Ufo().GetType().GetField("currentReward").GetValue(Ufo()) is object r ? r.GetType().GetField("b_iap").GetValue(r) : null); i++)
+            Call("ShowUFO");
+        Tap("GameComponent.btn_ufo");
+        string offer = Run("wait 1") + Run("show");
+        Assert.Contains("UIController views: [Game, UFO_IAP]", offer);
+        Assert.Matches(@"screen UFOIAPComponent: \[lbl_coins=\d+\] \[lbl_price=[^\]]+\] \[lbl_originalPrice=[^\]]+\] \[lbl_discount=", offer);
+        log = Tap("UFOIAPComponent.btn_buy") + Run("wait 2") + Tap("UFOIAPComponent.btn_close") + Run("wait 1") + Run("show") + Run("quit");
+        Assert.Contains("IAP - purchase com.example.tilemerge.ufo", log, StringComparison.OrdinalIgnoreCase);
+        Assert.Contains("UIController views: [Game]", log);
     }
 }

@@ -48,7 +48,7 @@ public class ServicesRunTests
     public void SkyTimeOfDayAndNightLightsAdvanceDuringAGame()
     {
         string output = HostRun.Run("wait 3\nkey Escape\nwait 1\ntap StartComponent.btn_sp\nwait 1\ntap PopupComponent.btn_yes\n" +
-            "wait 1\nshow\nwait 40\nshow\nwait 30\nshow\nwait 40\nshow\nquit\n");
+            "wait 1\nshow\nwait 48\nshow\nwait 42\nshow\nwait 40\nshow\nquit\n");
         var env = Regex.Matches(output, @"environment: sky=([\d.]+) time=(\w+) season=(\w+)\S* weather=\w+ lit=(\d+)").Cast<Match>().ToList();
         Assert.Equal(4, env.Count);
         Assert.Equal(new[] { "Morning", "Dusk", "Night", "Morning" }, env.Select(m => m.Groups[2].Value));
@@ -66,6 +66,7 @@ public class ServicesRuleTests
     static PlayerData NewProfile()
     {
         UnityHost.Reset(HostRun.NewDataFolder(), 1);
+        PlatformSettings.currentPlatform = PlatformInfo.Defaults()[0];
         if (PlayerDataController.Instance == null) new GameObject("pdc").AddComponent<PlayerDataController>();
         PlayerDataController.Instance.data = PlayerData.Default();
         return PlayerData.Instance;

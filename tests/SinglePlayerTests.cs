@@ -54,20 +54,22 @@ public class SinglePlayerTests
         var boards = Boards(output);
         Assert.All(boards, b => Assert.Equal(b.board, b.view));
         Assert.Equal(boards[1].board.Split(' ', '|').Count(c => c != "" && c != "0") - 1, boards[2].board.Split(' ', '|').Count(c => c != "" && c != "0"));
-        Assert.Contains("screen PopupGemComponent: [lbl_msg=not_enough_gems] [lbl_gem=1800]", output);
+        string popup = output.Split('\n').Single(l => l.StartsWith("screen PopupGemComponent:"));
+        Assert.Contains("[lbl_msg=not_enough_gems]", popup);
+        Assert.Contains("[lbl_gem=1800]", popup);
         Assert.Equal(boards[2].board, boards[3].board);
     }
 
     [Fact]
     public void AFullBoardAsksForTheContinueThenEndsOnTheResult()
     {
-        string output = HostRun.Run(Start + Tutorial + Fill(40) + "show\ntap WheelComponent.btn\nwait 8\nshow\n" + Fill(40)
+        string output = HostRun.Run(Start + Tutorial + Fill(40) + "show\ntap WheelComponent.btn\nwait 8\nkey UpArrow\ntap GameComponent.btn_confirm\nwait 1\nshow\n" + Fill(40)
             + "show\ntap PopupComponent.btn_no\nwait 3\ntap GameOverComponent.btn_return\nwait 3\nshow\nquit\n");
         Assert.DoesNotContain("Exception:", output);
         string[] shows = output.Split("> show");
         Assert.Contains("UIController views: [Game, Wheel]", shows[1]);
         Assert.Contains("[lbl_title=noMoreMove]", shows[1]);
-        Assert.Contains("UIController views: [Game]", shows[2]);            // the continue's item made room
+        Assert.Contains("UIController views: [Game]", shows[2]);            // the continue's item (its cell confirmed if it needs one) made room
         Assert.Contains("[lbl_msg=useItem_beforeGameover]", shows[3]);     // the continue was used: only the end is left
         Assert.Contains("UIController views: [Result]", shows[4]);
         Assert.Equal(Label(shows[3], "lbl_score"), Label(shows[4], "lbl_score"));

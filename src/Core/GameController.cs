@@ -38,9 +38,9 @@ public class GameController : MonoBehaviour
 	public bool b_tutorial;
 	/// <summary>
 	/// The tutorial runs in a player's first game, which goes on as a normal game once the
-	/// tutorial is over (PlayerData.b_showedTutorial).
+	/// tutorial is over (PlayerData.b_showedTutorial); its score counts.
 	/// </summary>
-	bool b_firstTutorial;
+	public bool b_firstTutorial;
 	/// <summary>
 	/// The own board changed since the last save.
 	/// </summary>
@@ -269,6 +269,7 @@ public class GameController : MonoBehaviour
 	public void ForceSave()
 	{
 		if (m_mode != GameMode.Normal || b_tutorial || (m_state != GameState.Playing && m_state != GameState.AskForContinue)) return;
+		PlayerData.Save(); // the gems and high score of the merges so far go with the board
 		gc_save.Save(new Progress()
 		{
 			i_score = gc_score.score,

@@ -36,7 +36,7 @@ namespace GC
 		public void Add(int _points)
 		{
 			score += _points;
-			if (m_gc.b_tutorial) return;
+			if (m_gc.b_tutorial && !m_gc.b_firstTutorial) return;
 			PlayerData.Instance.I_hScore = score;
 			if (score > i_startHighscore) b_newHighscore = true;
 		}

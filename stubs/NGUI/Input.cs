@@ -407,7 +407,20 @@ public class UIProgressBar : MonoBehaviour
 	}
 }
 
-public class UISlider : UIProgressBar { }
+// A slider: a click selects it; while selected the left and right arrow keys move it by a step (one of its
+// steps, or an eighth).
+public class UISlider : UIProgressBar
+{
+	void OnClick() { UICamera.selectedObject = gameObject; }
+
+	void Update()
+	{
+		if (UICamera.selectedObject != gameObject) return;
+		float step = numberOfSteps > 1 ? 1f / (numberOfSteps - 1) : 0.125f;
+		if (Input.GetKeyDown(KeyCode.LeftArrow)) value = mValue - step;
+		if (Input.GetKeyDown(KeyCode.RightArrow)) value = mValue + step;
+	}
+}
 
 // A text field: selecting it (a click, or UICamera.selectedObject) gives it the keyboard; while selected it
 // takes Input.inputString each frame (backspace deletes, return submits and deselects).

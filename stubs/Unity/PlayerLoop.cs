@@ -337,9 +337,10 @@ namespace UnityEngine
         static readonly Dictionary<Component, int> s_depth = new Dictionary<Component, int>();
 
         internal static void Clear() { s_placeholders.Clear(); s_depth.Clear(); }
+        static readonly Dictionary<Type, Component> s_found = new Dictionary<Type, Component>();
         internal static void Run(List<MonoBehaviour> created)
         {
-            s_depth.Clear();
+            s_depth.Clear(); s_found.Clear();
             for (int i = 0; i < created.Count; i++)
             {
                 var c = created[i];
@@ -381,11 +382,20 @@ namespace UnityEngine
             if (ft.IsAbstract || ft.IsInterface || ft == typeof(Object) || ft == typeof(Component) || ft == typeof(Behaviour) || ft == typeof(MonoBehaviour)) return null;
             if (typeof(Component).IsAssignableFrom(ft) && ft != typeof(Transform))
             {
-                Component found = null; int n = 0;
-                foreach (var go in UnityHost.AllObjects)
-                    foreach (var c in go.m_components)
-                        if (ft.IsInstanceOfType(c) && !s_placeholders.Contains(c)) { found = c; n++; }
-                if (n == 1) return found;
+                // a scene refers to objects of its own: when the type is in several loaded scenes, the one in this scene
+                if (!s_found.TryGetValue(ft, out Component hit)) // one search a type and load: the scene's objects don't change meanwhile
+                {
+                    Component found = null, own = null; int n = 0, nOwn = 0;
+                    foreach (var go in UnityHost.AllObjects)
+                        foreach (var c in go.m_components)
+                            if (ft.IsInstanceOfType(c) && !s_placeholders.Contains(c))
+                            {
+                                found = c; n++;
+                                if (go.m_scene == SceneManager.s_building) { own = c; nOwn++; }
+                            }
+                    s_found[ft] = hit = n == 1 ? found : nOwn == 1 ? own : null;
+                }
+                if (hit != null) return hit;
             }
             if (depth >= 3) return null;
             if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))

@@ -1,0 +1,110 @@
+// Scene data of the multiplayer part: the characters' art and the MP screens' objects, as the scenes held them.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public static partial class Scenes
+{
+    /// <summary>The first scene's art for multiplayer: each character's images (one a skin) and the flasks (one a seat).</summary>
+    static void MPArt(ResourceController res)
+    {
+        res.l_chars = Enumerable.Range(1, Chars.ids.Length).Select(i => new ResourceController.CharEntry
+        {
+            i_ID = i, l_basic = Textures("c" + i + "_basic", 3), l_full = Textures("c" + i + "_full", 3),
+            l_circle = Textures("c" + i + "_circle", 3), l_small = Textures("c" + i + "_small", 3),
+        }).ToList();
+        res.l_spr_flaskA = Sprites("flaskA", 4);
+        res.l_spr_flaskB = Sprites("flaskB", 4);
+        res.l_spr_flaskC = Sprites("flaskC", 4);
+    }
+
+    static List<Texture2D> Textures(string name, int n) =>
+        Enumerable.Range(0, n).Select(i => new Texture2D(2, 2) { name = name + i }).ToList();
+
+    /// <summary>The MP screens' lists: one skill list a character, one heart a point of energy.</summary>
+    static void MPScreens(Dictionary<string, GenericMenuViewComponent> screens)
+    {
+        var chr = (MPComponent_Char)screens["MP_Char"];
+        GameObject go = chr.gameObject;
+        chr.l_skill = Enumerable.Range(1, Chars.ids.Length).Select(i => Child<MPComponent_Char_Skill_List>(go, "skill_c" + i)).ToList();
+        chr.l_energy_full = Enumerable.Range(0, 3).Select(i => Child<UISprite>(go, "energy_full" + i)).ToList();
+        chr.l_energy_used = Enumerable.Range(0, 3).Select(i => Child<UISprite>(go, "energy_used" + i)).ToList();
+        chr.l_energy_empty = Enumerable.Range(0, 3).Select(i => Child<UISprite>(go, "energy_empty" + i)).ToList();
+        chr.ps_refill_big = Enumerable.Range(0, 3).Select(i => Child<ParticleSystem>(go, "ps_refill_big" + i)).ToList();
+        chr.ps_refill = Enumerable.Range(0, 3).Select(i => Child<ParticleSystem>(go, "ps_refill" + i)).ToList();
+
+        var skin = (MPComponent_Skin)screens["MP_Skin"];
+        skin.l_char_energy_left = Enumerable.Range(0, 3).Select(i => Child<UISprite>(skin.gameObject, "energy_left" + i)).ToList();
+        skin.ps_refill = Enumerable.Range(0, 3).Select(i => Child<ParticleSystem>(skin.gameObject, "ps_refill" + i)).ToList();
+
+        var lobby = (MPComponent_Lobby)screens["MP_Lobby"];
+        lobby.l_go_player_empty = Enumerable.Range(1, 4).Select(i => Child<Transform>(lobby.gameObject, "empty" + i).gameObject).ToList();
+        lobby.l_display = Enumerable.Range(1, 4).Select(i => Child<MPComponent_Lobby_PlayerDisplay>(lobby.gameObject, "player" + i)).ToList();
+        lobby.btn_start = Child<GenericMenuViewBtn>(lobby.gameObject, "btn_start"); // the host's start: its collider and colours follow the seats
+        lobby.btn_start.gameObject.AddComponent<Collider>();
+        lobby.btn_start.gameObject.AddComponent<UIButtonColors>();
+
+        var join = (MPComponent_Join)screens["MP_Join"]; // the room id is read from the input's own label
+        join.input_pw = Child<UIInput>(join.gameObject, "input_pw");
+        join.lbl_pw = join.input_pw.label = Child<UILabel>(join.input_pw.gameObject, "lbl_pw");
+
+        // the in-match bar: the own entry, one a opponent, and one status line a seat (0 the own)
+        var surv = (MPComponent_Surv)screens["Game_mp"];
+        surv.scoreViewSelf = Child<DebugMPView>(surv.gameObject, "score_self");
+        surv.l_scoreViewsOthers = Enumerable.Range(1, 3).Select(i => Child<DebugMPView>(surv.gameObject, "score_other" + i)).ToList();
+        surv.l_statusView = Enumerable.Range(0, 4).Select(i => Child<StatusView_mp>(surv.gameObject, "status" + i)).ToList();
+
+        // the result page: one row a place, one rematch vote a seat
+        var result = (MPComponent_Result)screens["MP_Result"];
+        result.l_display = Many<MPComponent_Result_PlayerDisplay>(result.gameObject, "place", 4);
+        result.l_vote = Many<UISprite>(result.gameObject, "vote", 4);
+    }
+
+    /// <summary>
+    /// The match's moving parts: the pieces flying between boards, the effects of stones, bombs, flasks and rockets
+    /// (one a board where they play on a board: 0 the own, 1-3 the opponents'), and the bomb's ticking animation.
+    /// </summary>
+    static void MPBoardParts(EffectsContainer eff, PassViewController pass, TileViewController board)
+    {
+        GameObject go = eff.gameObject;
+        pass.l_pool = Enumerable.Range(0, 8).Select(i => Child<PassView>(pass.gameObject, "pass" + i)).ToList();
+        eff.bomb = new EffectsContainer.Bomb { ps_bombs = Many<ParticleSystem>(go, "bomb", 4) };
+        eff.stoneMinus = new EffectsContainer.StoneMinus { l_vfx = Many<StoneMinusVFX>(go, "stoneMinus", 8) };
+        foreach (StoneMinusVFX v in eff.stoneMinus.l_vfx) v.anim = PlayAnim(v.gameObject);
+        eff.stoneCombine = new EffectsContainer.StoneCombine { l_vfx = Many<StoneReduceVFX>(go, "stoneCombine", 8) };
+        eff.stoneCombine2 = new EffectsContainer.StoneCombine2 { l_vfx = Many<StoneReduceVFX>(go, "stoneCombine2", 8) };
+        eff.flaskA = new EffectsContainer.FlaskA { ps_flaskA = Many<FlaskAVFX>(go, "flaskA", 8), ps_flaskA_self = Many<FlaskAVFX>(go, "flaskA_self", 8) };
+        eff.flaskB = new EffectsContainer.FlaskB { ps_flaskB = Many<FlaskBVFX>(go, "flaskB", 4) };
+        eff.flaskC = new EffectsContainer.FlaskC { ps_flaskC = Many<FlaskCVFX>(go, "flaskC", 4) };
+        eff.rocket = new EffectsContainer.Rocket
+        {
+            rocket_big = Many<Animator>(go, "rocket_big", 4), spr_rocket_big = Many<UI2DSprite>(go, "spr_rocket_big", 4),
+            rocket_small = Many<Animator>(go, "rocket_small", 4),
+        };
+        if (eff.combine == null) // a merge on the own board
+        {
+            eff.combine = new EffectsContainer.Combine { l_vfx = Many<Transform>(go, "combine", 8).Select(t => PlayAnim(t.gameObject)).ToList() };
+        }
+        BombAnim(board.prefab_tile_bomb);
+    }
+
+    static List<T> Many<T>(GameObject parent, string name, int n) where T : Component =>
+        Enumerable.Range(0, n).Select(i => Child<T>(parent, name + i)).ToList();
+
+    // A pooled effect's one tween animation, "Play".
+    static UITweenerAnimation PlayAnim(GameObject go)
+    {
+        UITweenerAnimation a = go.AddComponent<UITweenerAnimation>();
+        TweenScale t = go.AddComponent<TweenScale>();
+        t.duration = 0.8f;
+        a.l_animations.Add(new UITweenerAnimation.Animation { name = "Play", twns = { t } });
+        return a;
+    }
+
+    // A bomb tile's ticking animation, its first clip the default one.
+    static void BombAnim(TileView bomb)
+    {
+        bomb.anim_bomb = bomb.gameObject.AddComponent<Animation>();
+        bomb.anim_bomb.clip = new AnimationClip { name = "BombAnimation1" };
+    }
+}

@@ -1,0 +1,146 @@
+// The menu screens run from the title screen as a player would: title, top bar, settings, shop, theme
+// picker, gallery and achievements.
+using System.Linq;
+using Xunit;
+
+public class ScreensTests
+{
+    // the first start's free theme: the one shown (US) is taken
+    const string Start = "wait 3\ntap ThemeComponent2.btnset.btn_select\nwait 4\n";
+
+    static string Ads(int n) => string.Concat(Enumerable.Repeat("tap TopComponent.btn_ads\nwait 1.1\ntap PopupGemComponent.btn_ok\nwait 0.3\n", n));
+    static string Keys(string key, int n) => string.Concat(Enumerable.Repeat("key " + key + "\n", n));
+
+    [Fact]
+    public void TopBarHotkeysOpenTheirScreensAndBackFromStartOpensTheQuitScreen()
+    {
+        string output = HostRun.Run(Start + "key G\nwait 1\nshow\nkey Escape\nwait 1\nkey S\nwait 1\nshow\nkey Escape\nwait 1\nkey A\nwait 1\nshow\n"
+            + "key Escape\nwait 1\nkey T\nwait 1\nshow\nkey Escape\nwait 1\nkey Escape\nwait 1\nshow\nkey Escape\nwait 1\nshow\nquit\n");
+        Assert.DoesNotContain("Exception:", output);
+        string[] shows = output.Split("> show");
+        Assert.Contains("UIController views: [Start, Gallery]", shows[1]);
+        Assert.Contains("UIController views: [Start, Settings]", shows[2]);
+        Assert.Contains("UIController views: [Start, Achievement]", shows[3]);
+        Assert.Contains("[lbl_title=selectingTheme]", shows[4]);
+        Assert.Contains("UIController views: [Start, CP_Quit]", shows[5]);
+        Assert.Contains("UIController views: [Start]", shows[6]);
+    }
+
+    [Fact]
+    public void TitleArrowKeysStartTheTutorialAndTheSinglePlayerPanelStartsANewGame()
+    {
+        string data = HostRun.NewDataFolder();
+        string first = HostRun.Run(Start + "tap StartComponent.btn_sp\nwait 1\ntap PopupComponent.btn_yes\nwait 1\nswipe UP\nswipe LEFT\nswipe DOWN\nswipe RIGHT\n"
+            + "wait 1\nshow\nkey Escape\nwait 2\n" + Keys("DownArrow", 3) + "key Return\nwait 2\nshow\nquit\n", data);
+        string second = HostRun.Run("wait 3\ntap StartComponent.btn_sp\nwait 1\ntap StartComponent.btn_sp_back\nwait 1\ntap StartComponent.btn_sp_cont\n"
+            + "tap StartComponent.btn_sp\nwait 1\ntap StartComponent.btn_sp_new\nwait 2\nshow\nquit\n", data);
+        Assert.DoesNotContain("Exception:", first + second);
+        Assert.Matches(@"\[lbl_score=[1-9]", first.Split("> show")[1]);
+        Assert.Contains("UIController views: [Game]", first.Split("> show")[2]);   // the third button down: the tutorial
+        Assert.Contains("tap: StartComponent.btn_sp_cont is not on screen", second); // back closed the panel
+        Assert.Contains("[lbl_score=0]", second.Split("> show")[1]);
+    }
+
+    [Fact]
+    public void RestoreEndsWithNothingRestoredAndRemoveAdsIsRefused()
+    {
+        string output = HostRun.Run(Start + "key S\nwait 1\ntap SettingsComponent.btn_removeads\nwait 2\nshow\ntap SettingsComponent.btn_restore\nwait 2\nshow\nquit\n");
+        Assert.DoesNotContain("Exception:", output);
+        string[] shows = output.Split("> show");
+        Assert.Contains("IAP - purchase failed com.example.tilemerge.remove_ads", output);
+        Assert.Contains("UIController views: [Start, Settings]", shows[1]);
+        Assert.Contains("IAP - restored 0 purchases", output);
+        Assert.Contains("[lbl_msg=restoreSuccess]", shows[2]);
+    }
+
+    [Fact]
+    public void ShopPurchasesAreRefusedAndItsRewardedAdCreditsGems()
+    {
+        string output = HostRun.Run("wait 3\nkey Escape\nwait 1\ntap StartComponent.btn_sp\nwait 1\ntap PopupComponent.btn_yes\nwait 3\ntap GameComponent.btn_coins\nwait 1\n"
+            + "key DownArrow\nkey Return\nwait 4\n" + Keys("DownArrow", 8) + "key Return\nwait 2\n" + Keys("UpArrow", 1) + "key Return\nwait 3\nshow\n"
+            + "tap PopupGemComponent.btn_ok\nwait 1\nkey Escape\nwait 1\nshow\nquit\n");
+        Assert.DoesNotContain("Exception:", output);
+        string[] shows = output.Split("> show");
+        Assert.Contains("IAP - purchase failed com.example.tilemerge.bundle1: PurchasingUnavailable", output);
+        Assert.Contains("IAP - purchase failed com.example.tilemerge.coinpack1: PurchasingUnavailable", output);
+        Assert.Contains("UIController views: [Game, IAP, Popup_Gem]", shows[1]);
+        Assert.Contains("[lbl_msg=got_gems] [lbl_gem=500]", shows[1]);
+        Assert.Contains("[lbl_coins=2500]", shows[2]);
+    }
+
+    [Fact]
+    public void AThemeIsRefusedWithoutTheGemsThenBoughtWithThemAndItsSceneLoaded()
+    {
+        string output = HostRun.Run(Start + "key T\nwait 1\ntap ThemeComponent2.btnset.btn_next\nwait 1\ntap ThemeComponent2.btnset.btn_coin\nwait 1\nshow\n"
+            + "tap PopupGemComponent.btn_no\nwait 1\nkey Escape\nwait 1\n" + Ads(36) + "key T\nwait 1\ntap ThemeComponent2.btnset.btn_next\nwait 1\n"
+            + "tap ThemeComponent2.btnset.btn_coin\nwait 1\nshow\ntap ThemeComponent2.btnset.btn_select\nwait 1\ntap PopupComponent.btn_yes\nwait 4\nshow\n"
+            + "key G\nwait 1\nkey DownArrow\nkey Return\nwait 1\nshow\nquit\n");
+        Assert.DoesNotContain("Exception:", output);
+        string[] shows = output.Split("> show");
+        Assert.Contains("[lbl_msg=not_enough_gems] [lbl_gem=18000]", shows[1]);
+        Assert.Contains("[lbl_theme=theme_ru]", shows[2]);
+        Assert.DoesNotContain("lbl_coin=", shows[2]);        // owned: the buy buttons gave way to select
+        Assert.Contains("UIController views: [Start]", shows[3]);
+        Assert.Contains("[lbl_name=building_name_1_ru]", shows[4]);
+    }
+
+    [Fact]
+    public void AReachedAchievementIsClaimedAndTheGalleryOpensABuildingsDetail()
+    {
+        string output = HostRun.Run(Start + Ads(10) + "key A\nwait 1\nshow\n" + Keys("DownArrow", 22) + "key Return\nwait 2\nshow\nkey Escape\nwait 1\n"
+            + "key G\nwait 1\nkey DownArrow\nkey RightArrow\nkey Return\nwait 1\nshow\nquit\n");
+        Assert.DoesNotContain("Exception:", output);
+        string[] shows = output.Split("> show");
+        Assert.Contains("[lbl_name=a5] [lbl_progress_current=10/10]", shows[1]);  // ten ads watched
+        Assert.Contains("[lbl_name=a5] [lbl_progress_current=0/10]", shows[2]);
+        Assert.Contains("UIController views: [Start, Gallery, Gallery_Info]", shows[3]);
+        Assert.Contains("[lbl_name=building_name_2_us]", shows[3]);
+    }
+}
+
+/// <summary>In-process runs: the game's own state read or set where the screen shows no label for it.</summary>
+[Collection("engine")]
+public class ScreensSessionTests
+{
+    static void Run(HostSession s, string script)
+    {
+        foreach (string line in script.Split('\n')) s.Run(line);
+    }
+
+    [Fact]
+    public void SettingsAndLanguageAreKeptForTheNextStart()
+    {
+        string data = HostRun.NewDataFolder();
+        HostRun.Run("wait 3\nkey Escape\nwait 1\nkey S\nwait 1\ntap SettingsComponent.btn_bgm\ntap SettingsComponent.btn_sfx\ntap SettingsComponent.btn_quality\n"
+            + "tap SettingsComponent.sld_sen\nkey RightArrow\nkey RightArrow\ntap SettingsComponent.btn_lang\nwait 1\n"
+            + string.Concat(Enumerable.Repeat("key DownArrow\n", 5)) + "key Return\nwait 1\nquit\n", data); // the fifth language down
+        var s = new HostSession(data, 1);
+        Run(s, "wait 3\nkey Escape\nwait 1\nkey S\nwait 1");
+        string shown = s.Show(); System.IO.File.WriteAllText("/tmp/sa/shown.txt", shown + "\n---\n" + "[lbl_quality=high] [lbl_lang=日本語]");
+        Assert.Contains("[lbl_quality=high] [lbl_lang=日本語]", shown, System.StringComparison.Ordinal);
+        Assert.False(PlayerData.Instance.b_music);
+        Assert.False(PlayerData.Instance.b_sfx);
+        Assert.Equal(0.2f, PlayerData.Instance.f_sen, 3);
+        s.Run("quit");
+    }
+
+    [Fact]
+    public void TheThemeSaleBannerOpensTheThemeItShows()
+    {
+        var s = new HostSession(HostRun.NewDataFolder(), 1);
+        Run(s, "wait 3\ntap ThemeComponent2.btnset.btn_select\nwait 4");
+        var sales = PriceController.Instance.l_themeDiscounts;
+        try
+        {
+            // two locked themes on sale: the banner shows the first, and opens the picker on it
+            foreach (string t in new[] { "UK", "HK" }) sales.Add(new ThemeDiscountInfo { ID = t, f_priceOff_pc = 50, b_forever = true });
+            s.Wait(1);
+            Assert.Equal("themeflag_uk", UnityEngine.Object.FindObjectOfType<TopComponent>().spr_themeSale.spriteName);
+            Assert.True(s.Tap("TopComponent.btn_themeSale"));
+            s.Wait(1);
+            Assert.Contains("[lbl_theme=theme_uk]", s.Show());
+            s.Run("quit");
+        }
+        finally { sales.Clear(); }
+    }
+}
