@@ -44,6 +44,9 @@ public static partial class Scenes
         lobby.btn_start.gameObject.AddComponent<Collider>();
         lobby.btn_start.gameObject.AddComponent<UIButtonColors>();
 
+        var main = (MPComponent_Main)screens["MP_Main"]; // the name field, its own (the join screen has the other one)
+        main.input_name = Child<UIInput>(main.gameObject, "input_name");
+        main.input_name.label = Child<UILabel>(main.input_name.gameObject, "lbl_input_name");
         var join = (MPComponent_Join)screens["MP_Join"]; // the room id is read from the input's own label
         join.input_pw = Child<UIInput>(join.gameObject, "input_pw");
         join.lbl_pw = join.input_pw.label = Child<UILabel>(join.input_pw.gameObject, "lbl_pw");

@@ -75,18 +75,18 @@ public static partial class Scenes
     static void BuildingShop(CMBuyBuildingComponent shop)
     {
         UIGrid grid = Child<UIGrid>(shop.gameObject, "grid");
-        Set(shop, "grid", grid);
-        Set(shop, "tr_cellparent", grid.transform);
+        SceneField(shop, "grid", grid);
+        SceneField(shop, "tr_cellparent", grid.transform);
         CMBuyBuildingCell cell = Child<CMBuyBuildingCell>(shop.gameObject, "cellPrefab");
         cell.gameObject.SetActive(false);
-        Set(shop, "cellPrefab", cell);
+        SceneField(shop, "cellPrefab", cell);
         GameObject buy = Child<Transform>(cell.gameObject, "go_buy").gameObject;
-        Set(cell, "go_buy", buy);
-        Set(cell, "lbl_buycost", Child<UILabel>(buy, "lbl_buycost"));
+        SceneField(cell, "go_buy", buy);
+        SceneField(cell, "lbl_buycost", Child<UILabel>(buy, "lbl_buycost"));
         PopupBtn(cell, "btn_Click");
     }
 
-    static void Set(object owner, string field, object value) =>
+    static void SceneField(object owner, string field, object value) =>
         owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner, value);
 
     /// <summary>A popup's button as a scene object: a sprite and a collider taking the click.</summary>
@@ -94,7 +94,7 @@ public static partial class Scenes
     {
         GameObject b = Child<UISprite>(((Component)owner).gameObject, field).gameObject;
         b.AddComponent<Collider>();
-        Set(owner, field, b);
+        SceneField(owner, field, b);
         return b;
     }
 
@@ -109,5 +109,14 @@ public static partial class Scenes
         t.anim = t.gameObject.AddComponent<UITweenerAnimation>();
         t.anim.l_animations.Add(new UITweenerAnimation.Animation { name = TrailVFX.EFF, twns = new List<UITweener> { t.twn } });
         return t;
+    }
+
+    /// <summary>The bundle offers' posters: one entry a bundle the game recommends, its art by name.</summary>
+    static List<ResourceController.IAPBundleEntry> Bundles()
+    {
+        var l = new List<ResourceController.IAPBundleEntry>();
+        foreach (string id in new[] { "bundle1", "bundle2", "bundle3", "doubleGem", "headstartBuilding", "freeItemFiveTimes", "freeItemTwoTimesSale", "freeItemTwoTimesUpgradeSale" })
+            l.Add(new ResourceController.IAPBundleEntry { ID = id, s_tex_poster_path = id + "_poster", s_poster_title = id + "_title", s_poster_desc = id + "_desc" });
+        return l;
     }
 }

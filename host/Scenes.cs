@@ -37,6 +37,7 @@ public static partial class Scenes
         res.l_themes = Themes();
         res.l_spr_rocket = Sprites("rocket", 4); // one a seat (i_index 1..4)
         res.l_spr_rocket_big = Sprites("rocket_big", 4);
+        res.l_bundle = Bundles();
         MPArt(res);
         Kept<FBController>();
         Kept<SessionController>();

@@ -109,7 +109,7 @@ public class SettingsComponent : GenericMenuViewComponent
             // Slider 0 maps to sensitivity 0.5 and slider 1 to 0.1; UpdateState inverts this, e.g.
             // 0.3 gives slider 0.5.
             float value = Mathf.Lerp(0.5f, 0.1f, sld_sen.value);
-            PlayerData.Instance.f_sen = value; Debug.Log("SENDBG " + value + " " + sld_sen.value);
+            PlayerData.Instance.f_sen = value;
             PlayerData.SaveAndWrite();
 
             UpdateState();

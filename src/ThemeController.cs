@@ -167,6 +167,7 @@ public class ThemeController : MonoBehaviour
     UIController.l_static_stacks = UIController.Instance.viewController.l_menuStack;
     // The theme being left goes before the new one comes in.
     if (trans_SP != null) Destroy(trans_SP.gameObject);
+    if (trans_MP != null && trans_MP != trans_SP) Destroy(trans_MP.gameObject);
 
     SceneLoader.Instance.LoadScenesAdditive(() =>
     {

@@ -741,7 +741,7 @@ public class UIController_MP : MonoBehaviour {
                 });
             }
             else {
-                uiMain.NewSkinPopup(IAPController.GetInstance().getStoreKitProduct(p.s_iap).metadata.localizedPriceString, () => {
+                uiMain.NewSkinPopup(p.type == PriceType.MPCoin ? p.i_mpCoin.ToString() : IAPController.GetInstance().getStoreKitProduct(p.s_iap).metadata.localizedPriceString, () => {
                     uiMain.RemoveViewOnTop();
                     Skin_Buy(_sID, true);
                 }, () => {
@@ -1220,6 +1220,7 @@ public class UIController_MP : MonoBehaviour {
         if (b_reconnecting) {
             f_reconnecting += Time.deltaTime;
             if (f_reconnecting >= 8f) {
+                b_reconnecting = false;
                 Game_Reconnect_Fail();
             }
         }

@@ -246,11 +246,11 @@ public class WheelComponent : GenericMenuViewComponent
 			btn.transform.parent.gameObject.SetActive(false);
 			btn_AD.transform.parent.gameObject.SetActive(true);
 			btn_AD.SetCallback(_ad);
-			btn_AD_close.SetCallback(_ad_close);
 
 			go_AD.SetActive(true);
 			go_noAD.SetActive(false);
 		}
+		btn_AD_close.SetCallback(_ad_close);
 
 		a_done = _done;
 
@@ -272,7 +272,7 @@ public class WheelComponent : GenericMenuViewComponent
 		sld_AD.gameObject.SetActive(false);
 		b_timer = false;
 
-		a_confirm = _ad;
+		a_confirm = _free ? (System.Action)StartWheel : _ad;
 
 		a_cancel = _ad_close;
 

@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Runtime.Loader;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>The in-game popups, each reached from the title screen through a new single-player game.</summary>
@@ -56,36 +57,79 @@ public class PopupsTests
         Assert.Contains("UIController views: [Game, CM_BuyBuilding]", shop);
         Assert.Contains("[lbl_buycost=x20] [lbl_buildlevel=Lv.5] [lbl_buycost=x40] [lbl_buildlevel=Lv.6]", shop);
         Assert.Contains("LogEvent Shop_buy_lv5_0", output);
-        int before = int.Parse(System.Text.RegularExpressions.Regex.Match(shop, @"lbl_coins=(\d+)").Groups[1].Value);
+        int before = int.Parse(Regex.Match(shop, @"lbl_coins=(\d+)").Groups[1].Value);
         Assert.Contains("lbl_coins=" + (before - 20) + "]", after);
         Assert.Equal(CountFives(shop) + 1, CountFives(after));
     }
 
     // Level-5 buildings on the board (the model's rows, before the view's).
-    static int CountFives(string shown) =>
-        shown.Split("board")[1].Split("view")[0].Split(' ', '\n').Count(x => x == "5");
+    static int CountFives(string shown) => Levels(shown).Count(x => x == 5);
 
     [Fact]
     public void ContinueWheelOnAFullBoardGivesAnItem()
     {
-        string output = HostRun.Run(NewGame + Play(150) + "wait 3\nshow\ntap WheelComponent.btn\ntap WheelComponent.btn_AD\nwait 6\nshow\nquit\n");
-        Assert.Contains("LogEvent sp_continue_Show", output);
+        // a new player's first continue is a free spin, which Enter starts without an ad
+        string output = HostRun.Run(NewGame + Play(150) + "wait 3\nshow\nkey Return\nwait 6\nshow\nquit\n");
+        Assert.Contains("LogEvent sp_continue_Show_free", output);
+        Assert.DoesNotContain("sp_continue_clicked", output);
         Assert.Contains("UIController views: [Game, Wheel]", Shown(output, 1));
         Assert.Contains("[lbl_msg=game_over_ask_ads_for_continue] [lbl_title=noMoreMove]", Shown(output, 1));
         Assert.Contains("UIController views: [Game]", Shown(output, 2));
     }
 
     [Fact]
+    public void HeadstartOfferGivesDoubleCoinsAndTheFifthBringsTheBundle()
+    {
+        // the tutorial game, its free theme, then five new games each offering the headstart
+        const string again = "key Escape\nwait 1\ntap StartComponent.btn_sp\nwait 1\ntap StartComponent.btn_sp_new\nwait 1\ntap HeadstartComponent_DC.btn_ok\nwait 3\n";
+        string output = HostRun.Run(NewGame + Play(5) + "key Escape\nwait 1\nkey Return\nwait 6\ntap StartComponent.btn_sp\nwait 1\nshow\n" +
+            "tap HeadstartComponent_DC.btn_ok\nwait 3\nshow\n" + again + again + again + again + "show\ntap PopupPackageComponent.btn_ok\nwait 2\nquit\n");
+        Assert.Contains("UIController views: [Game, Headstart_DC]", Shown(output, 1));
+        Assert.Contains("[lbl_msg=headStart_doubleCoin]", Shown(output, 1));
+        Assert.Contains("UIController views: [Game]", Shown(output, 2));
+        Assert.Contains("[lbl_double_coin=09:5", Shown(output, 2));
+        // each headstart counts once: the bundle comes with the fifth (config i_rec_bundle1)
+        string before = output.Split("Ask bundle 1")[0];
+        Assert.Equal(5, before.Split("Log: sp_hs_gem_clicked").Length - 1);
+        Assert.Contains("UIController views: [Game, Popup_Bundle]", Shown(output, 3));
+        Assert.Contains("[lbl_desc=bundle1_desc]", Shown(output, 3));
+        Assert.Contains("IAP - purchase failed", Shown(output, 3));
+    }
+
+    [Fact]
+    public void HeadstartUpgradeOfferRaisesABuildingToTheHighestLevel()
+    {
+        // past building 6: the second new game offers the building headstart
+        string output = HostRun.Run(NewGame + Play(40) + "key Escape\nwait 1\nkey Return\nwait 6\ntap StartComponent.btn_sp\nwait 1\n" +
+            "tap HeadstartComponent_DC.btn_cancel\nwait 2\nkey Escape\nwait 1\ntap StartComponent.btn_sp\nwait 1\ntap StartComponent.btn_sp_new\nwait 1\nshow\n" +
+            "tap HeadstartComponent_Upgrade.btn_ok\nwait 3\nshow\nquit\n");
+        int highest = Regex.Matches(output, @"buildlevel:(\d+)").Select(m => int.Parse(m.Groups[1].Value)).Max();
+        Assert.True(highest >= 6);
+        Assert.Contains("UIController views: [Game, Headstart_Upgrade]", Shown(output, 1));
+        Assert.Equal(0, Levels(Shown(output, 1)).Count(l => l > 2));
+        Assert.Contains("UIController views: [Game]", Shown(output, 2));
+        Assert.Equal(new[] { highest }, Levels(Shown(output, 2)).Where(l => l > 2));
+    }
+
+    // The model board's levels.
+    static int[] Levels(string shown) =>
+        shown.Split("board")[1].Split("view")[0].Split(' ', '\n').Where(x => x.Length > 0 && x.All(char.IsDigit)).Select(int.Parse).ToArray();
+
+    [Fact]
     public void NotEnoughGemsAdGrantsAndShowsTheAdReward()
     {
         const string remove = "tap GameComponent.btn_remove.btn\nwait 1\nkey RightArrow\nwait 1\ntap GameComponent.btn_confirm\nwait 2\n";
         string output = HostRun.Run(NewGame + Play(5) + remove + remove + "show\ntap GameComponent.btn_remove.btn\nwait 1\nshow\n" +
-            "tap PopupGemComponent.btn_AD\nwait 2\nshow\nquit\n");
-        int coins = int.Parse(System.Text.RegularExpressions.Regex.Match(Shown(output, 1), @"lbl_coins=(\d+)").Groups[1].Value);
+            "tap PopupGemComponent.btn_AD\nwait 2\nshow\ntap PopupGemComponent.btn_ok\nwait 2\ntap GameComponent.btn_confirm_cancel\nwait 1\n" +
+            "tap GameComponent.btn_rewind.btn\nwait 1\ntap PopupGemComponent.btn_AD\nwait 2\nshow\nquit\n");
+        int coins = int.Parse(Regex.Match(Shown(output, 1), @"lbl_coins=(\d+)").Groups[1].Value);
         Assert.Contains("UIController views: [Game, Popup_Gem]", Shown(output, 2));
         Assert.Contains("[lbl_msg=ask_watch_ads_buy_item] [lbl_gem=" + (800 - coins) + "]", Shown(output, 2));
         // the ad's 500 gems, not the shortfall
         Assert.Contains("[lbl_msg=got_gems] [lbl_gem=500]", Shown(output, 3));
+        // the popup's own double-tap guard runs out: a later shortfall's ad button works again
+        Assert.Equal(2, output.Split("Log: no_more_gems_ad").Length - 1);
+        Assert.Contains("[lbl_msg=got_gems] [lbl_gem=500]", Shown(output, 4));
     }
 }
 
@@ -109,6 +153,13 @@ public class PopupsSessionTests
     Assembly game;
     object session;
 
+    void NewSession()
+    {
+        Assembly host = new Fresh().LoadFromAssemblyName(new AssemblyName("Host"));
+        game = host.GetReferencedAssemblies().Where(n => n.Name == "Game").Select(n => AssemblyLoadContext.GetLoadContext(host).LoadFromAssemblyName(n)).First();
+        session = Activator.CreateInstance(host.GetType("HostSession"), HostRun.NewDataFolder(), 1);
+    }
+
     string Run(string line) => Log(() => session.GetType().GetMethod("Run").Invoke(session, new object[] { line }));
     string Tap(string target) => Run("tap " + target);
     object Ufo() => game.GetType("UfoController").GetProperty("Instance").GetValue(null);
@@ -129,9 +180,7 @@ public class PopupsSessionTests
     [Fact]
     public void UfoAdWheelOnceTheDaysFreeWheelsAreUsedThenAStoreOfferRefused()
     {
-        Assembly host = new Fresh().LoadFromAssemblyName(new AssemblyName("Host"));
-        game = host.GetReferencedAssemblies().Where(n => n.Name == "Game").Select(n => AssemblyLoadContext.GetLoadContext(host).LoadFromAssemblyName(n)).First();
-        session = Activator.CreateInstance(host.GetType("HostSession"), HostRun.NewDataFolder(), 1);
+        NewSession();
         foreach (string line in "wait 3\nkey Escape\nwait 1\ntap StartComponent.btn_sp\nwait 1\ntap PopupComponent.btn_yes\nwait 2".Split('\n')) Run(line);
         Call("SetRewardAsAD");
         string wheel = "";
@@ -159,5 +208,56 @@ public class PopupsSessionTests
         log = Tap("UFOIAPComponent.btn_buy") + Run("wait 2") + Tap("UFOIAPComponent.btn_close") + Run("wait 1") + Run("show") + Run("quit");
         Assert.Contains("IAP - purchase com.example.tilemerge.ufo", log, StringComparison.OrdinalIgnoreCase);
         Assert.Contains("UIController views: [Game]", log);
+    }
+
+    [Fact]
+    public void RatingAskedOnTheTitleOpensTheStorePageOrTheCommentForm()
+    {
+        NewSession();
+        object debug = game.GetType("DebugSettings").GetField("Instance").GetValue(null);
+        debug.GetType().GetField("b_alwaysAskRating").SetValue(debug, true);
+        string log = "";
+        foreach (string line in "wait 3\nkey Escape\nwait 1\ntap StartComponent.btn_sp\nwait 1\ntap PopupComponent.btn_yes\nwait 2\nswipe UP\nkey Escape\nwait 1\nkey Return\nwait 6\ntap StartComponent.btn_sp\nwait 2\nkey Escape\nwait 2\nshow\ntap PopupComponent.btn_yes\nwait 1\nshow\ntap PopupRatingComponent.btn_yes\nwait 1\nshow\ntap StartComponent.btn_sp\nwait 2\nkey Escape\nwait 2\ntap PopupComponent.btn_no\nwait 1\nshow\ntap PopupCommentComponent.toggle_art\ntap PopupCommentComponent.input_comment\ntype more towers\ntap PopupCommentComponent.btn_yes\nwait 1\nshow\nquit".Split('\n'))
+            log += Run(line);
+        string[] shown = log.Split("> show");
+        Assert.Contains("UIController views: [Start, Popup]", shown[1]);
+        Assert.Contains("[lbl_msg=ask_like_our_game]", shown[1]);
+        Assert.Contains("UIController views: [Start, Popup_Rating]", shown[2]);
+        Assert.Contains("OpenURL: market://details?id=", shown[2]);
+        Assert.Contains("UIController views: [Start]", shown[3]);
+        // asked again and answered no: the comment form, sent with what was picked and typed
+        Assert.Contains("UIController views: [Start, Popup_Comment]", shown[4]);
+        Assert.Contains("submitComment?gameplay=false&control=false&sound=false&art=true&UI=false&others=false&comment=more+towers", shown[4]);
+        Assert.Contains("UIController views: [Start]", shown[5]);
+    }
+
+    [Fact]
+    public void CharacterEnergyRefillsOutsidePlayOnePerIntervalUpToTheCap()
+    {
+        NewSession();
+        Run("wait 3");
+        object player = game.GetType("PlayerData").GetProperty("Instance").GetValue(null);
+        object energy = game.GetType("EnergyController").GetProperty("Instance").GetValue(null);
+        object wolverine = player.GetType().GetMethod("GetCharData").Invoke(player, new object[] { "c1" }) ?? ((System.Collections.IList)player.GetType().GetField("l_charData").GetValue(player))[0];
+        string id = (string)wolverine.GetType().GetField("ID").GetValue(wolverine);
+        int Left() => (int)wolverine.GetType().GetField("i_energyLeft").GetValue(wolverine);
+        double Refresh() => (double)wolverine.GetType().GetField("d_energyRefresh").GetValue(wolverine);
+        for (int i = 0; i < 3; i++) energy.GetType().GetMethod("UseEnergy").Invoke(energy, new object[] { id });
+        Run("wait 1");
+        Assert.Equal(0, Left());
+        // the refill clock started when the full bar was first used: 20 minutes on
+        object time = game.GetType("TimeController").GetProperty("Instance").GetValue(null);
+        double now = (double)time.GetType().GetProperty("d_currentTime").GetValue(time);
+        Assert.InRange(Refresh() - now, 20 * 60 - 5, 20 * 60 + 5);
+        // two intervals and a half later: two energy, and the clock keeps the half interval
+        wolverine.GetType().GetField("d_energyRefresh").SetValue(wolverine, now - 20 * 60 - 600);
+        Run("wait 1");
+        Assert.Equal(2, Left());
+        Assert.InRange(Refresh() - now, 600 - 5, 600 + 5);
+        // a long absence fills the bar and no more
+        wolverine.GetType().GetField("d_energyRefresh").SetValue(wolverine, now - 10 * 20 * 60);
+        Run("wait 1");
+        Assert.Equal(3, Left());
+        Run("quit");
     }
 }

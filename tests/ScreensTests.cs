@@ -15,12 +15,13 @@ public class ScreensTests
     public void TopBarHotkeysOpenTheirScreensAndBackFromStartOpensTheQuitScreen()
     {
         string output = HostRun.Run(Start + "key G\nwait 1\nshow\nkey Escape\nwait 1\nkey S\nwait 1\nshow\nkey Escape\nwait 1\nkey A\nwait 1\nshow\n"
-            + "key Escape\nwait 1\nkey T\nwait 1\nshow\nkey Escape\nwait 1\nkey Escape\nwait 1\nshow\nkey Escape\nwait 1\nshow\nquit\n");
+            + "key Escape\nwait 1\nkey T\nwait 1\nshow\ntap ThemeComponent2.btnset.btn_select\nwait 1\nkey Escape\nwait 1\nshow\nkey Escape\nwait 1\nshow\nquit\n");
         Assert.DoesNotContain("Exception:", output);
         string[] shows = output.Split("> show");
         Assert.Contains("UIController views: [Start, Gallery]", shows[1]);
         Assert.Contains("UIController views: [Start, Settings]", shows[2]);
         Assert.Contains("UIController views: [Start, Achievement]", shows[3]);
+        Assert.Contains("[lbl_theme=theme_us]", shows[4]);
         Assert.Contains("[lbl_title=selectingTheme]", shows[4]);
         Assert.Contains("UIController views: [Start, CP_Quit]", shows[5]);
         Assert.Contains("UIController views: [Start]", shows[6]);
@@ -31,14 +32,44 @@ public class ScreensTests
     {
         string data = HostRun.NewDataFolder();
         string first = HostRun.Run(Start + "tap StartComponent.btn_sp\nwait 1\ntap PopupComponent.btn_yes\nwait 1\nswipe UP\nswipe LEFT\nswipe DOWN\nswipe RIGHT\n"
-            + "wait 1\nshow\nkey Escape\nwait 2\n" + Keys("DownArrow", 3) + "key Return\nwait 2\nshow\nquit\n", data);
+            + "wait 1\nshow\nkey H\nwait 2\n" + Keys("DownArrow", 3) + "key Return\nwait 2\nshow\nquit\n", data);
         string second = HostRun.Run("wait 3\ntap StartComponent.btn_sp\nwait 1\ntap StartComponent.btn_sp_back\nwait 1\ntap StartComponent.btn_sp_cont\n"
             + "tap StartComponent.btn_sp\nwait 1\ntap StartComponent.btn_sp_new\nwait 2\nshow\nquit\n", data);
         Assert.DoesNotContain("Exception:", first + second);
         Assert.Matches(@"\[lbl_score=[1-9]", first.Split("> show")[1]);
         Assert.Contains("UIController views: [Game]", first.Split("> show")[2]);   // the third button down: the tutorial
-        Assert.Contains("tap: StartComponent.btn_sp_cont is not on screen", second); // back closed the panel
+        Assert.DoesNotContain("btn_sp_back is not on screen", second);             // the saved game opened the panel
+        Assert.Contains("tap: StartComponent.btn_sp_cont is not on screen", second); // back closed it
+        Assert.DoesNotContain("btn_sp_new is not on screen", second);
         Assert.Contains("[lbl_score=0]", second.Split("> show")[1]);
+    }
+
+    [Fact]
+    public void TitleLeaderboardShareAndMultiplayerButtons()
+    {
+        string output = HostRun.Run(Start + "tap StartComponent.btn_leaderboard\ntap StartComponent.btn_share\ntap StartComponent.btn_mp\nwait 5\nshow\nquit\n");
+        Assert.DoesNotContain("Exception:", output);
+        Assert.Contains("Social - show leaderboard", output);
+        Assert.Contains("Share - text: game_name", output);
+        Assert.Contains("Displayed, Load MP theme", output);                  // the multiplayer scene comes in
+        Assert.Contains("screen MPComponent_Main:", output.Split("> show")[1]);
+    }
+
+    [Fact]
+    public void TheDailyRewardIsTakenOnceAfterAFinishedGame()
+    {
+        // a game played to its end (moves until the board is full, twice around the continue wheel)
+        string fill = string.Concat(Enumerable.Repeat(Keys("UpArrow", 6).Replace("\n", "\nkey LeftArrow\n") + "key DownArrow\nkey RightArrow\n"
+            + "tap CMAchiComponent.btn_ok\ntap CMAchiScoreComponent.btn_ok\nwait 0.5\n", 40));
+        string output = HostRun.Run(Start + "key D\nwait 1\nshow\ntap StartComponent.btn_sp\nwait 1\ntap PopupComponent.btn_yes\nwait 1\nswipe UP\nswipe LEFT\nswipe DOWN\n"
+            + fill + "tap WheelComponent.btn\nwait 8\n" + fill + "tap PopupComponent.btn_no\nwait 3\ntap GameOverComponent.btn_return\nwait 3\n"
+            + "tap ResultComponent.btn_home\nwait 3\nkey D\nwait 1\nshow\ntap UFOGemComponent.btn_ok\nwait 2\nkey D\nwait 1\nshow\nquit\n");
+        Assert.DoesNotContain("Exception:", output);
+        string[] shows = output.Split("> show");
+        Assert.Contains("UIController views: [Start]", shows[1]);               // not before a game was played
+        Assert.Contains("UIController views: [Start, Daily_Reward]", shows[2]);
+        Assert.Contains("[lbl_title=daily_rewards] [lbl_coins=500]", shows[2]);
+        Assert.Contains("UIController views: [Start]", shows[3]);               // taken: the button is gone until tomorrow
     }
 
     [Fact]
@@ -111,16 +142,32 @@ public class ScreensSessionTests
     public void SettingsAndLanguageAreKeptForTheNextStart()
     {
         string data = HostRun.NewDataFolder();
-        HostRun.Run("wait 3\nkey Escape\nwait 1\nkey S\nwait 1\ntap SettingsComponent.btn_bgm\ntap SettingsComponent.btn_sfx\ntap SettingsComponent.btn_quality\n"
-            + "tap SettingsComponent.sld_sen\nkey RightArrow\nkey RightArrow\ntap SettingsComponent.btn_lang\nwait 1\n"
-            + string.Concat(Enumerable.Repeat("key DownArrow\n", 5)) + "key Return\nwait 1\nquit\n", data); // the fifth language down
+        string first = HostRun.Run("wait 3\nkey Escape\nwait 1\nkey S\nwait 1\ntap SettingsComponent.btn_bgm\ntap SettingsComponent.btn_sfx\ntap SettingsComponent.btn_quality\n"
+            + "tap SettingsComponent.btn_notif\ntap SettingsComponent.btn_gpgs\ntap SettingsComponent.sld_sen\nkey RightArrow\nkey RightArrow\ntap SettingsComponent.btn_lang\nwait 1\n"
+            + string.Concat(Enumerable.Repeat("key DownArrow\n", 5)) + "key Return\nwait 1\nshow\nquit\n", data); // the fifth language down
+        Assert.Contains("[lbl_quality=high] [lbl_lang=日本語]", first, System.StringComparison.Ordinal);
+        Assert.Contains("Social - signed in", first);
+        // the next start, in this process to read the profile it loaded (NGUI keeps the language of an earlier run here)
         var s = new HostSession(data, 1);
         Run(s, "wait 3\nkey Escape\nwait 1\nkey S\nwait 1");
-        string shown = s.Show(); System.IO.File.WriteAllText("/tmp/sa/shown.txt", shown + "\n---\n" + "[lbl_quality=high] [lbl_lang=日本語]");
-        Assert.Contains("[lbl_quality=high] [lbl_lang=日本語]", shown, System.StringComparison.Ordinal);
+        Assert.Contains("[lbl_quality=high]", s.Show());
+        Assert.Equal("japanese", PlayerData.Instance.s_lang);
         Assert.False(PlayerData.Instance.b_music);
         Assert.False(PlayerData.Instance.b_sfx);
-        Assert.Equal(0.2f, PlayerData.Instance.f_sen, 3);
+        Assert.False(PlayerData.Instance.b_notif);
+        Assert.Equal(0.25f, PlayerData.Instance.f_sen, 3);   // two steps right of the default 0.35: slider 0.375 to 0.625
+        s.Run("quit");
+    }
+
+    [Fact]
+    public void TheShopsArrowKeysScrollItsList()
+    {
+        var s = new HostSession(HostRun.NewDataFolder(), 1);
+        Run(s, "wait 3\nkey Escape\nwait 1\ntap StartComponent.btn_sp\nwait 1\ntap PopupComponent.btn_yes\nwait 3\ntap GameComponent.btn_coins\nwait 1");
+        var shop = UnityEngine.Object.FindObjectOfType<ShopComponent>();
+        UnityEngine.Vector3 top = shop.scroll_new.transform.localPosition;
+        Run(s, "key DownArrow\nkey DownArrow\nkey DownArrow\nkey DownArrow\nkey DownArrow\nkey DownArrow\nwait 2");
+        Assert.NotEqual(top, shop.scroll_new.transform.localPosition);   // the list shown moved down to the sixth entry
         s.Run("quit");
     }
 
