@@ -51,19 +51,10 @@ public static partial class Scenes
         }
         BuildingShop((CMBuyBuildingComponent)screens["CM_BuyBuilding"]);
 
-        // The gem popup: yes-or-ad and no in the double panel, OK in the single one.
-        var gem = (PopupGemComponent)screens["Popup_Gem"];
-        gem.go_double = Child<Transform>(gem.gameObject, "double").gameObject;
-        gem.go_single = Child<Transform>(gem.gameObject, "single").gameObject;
-        gem.go_Yes = Child<Transform>(gem.go_double, "yes").gameObject;
-        gem.go_AD = Child<Transform>(gem.go_double, "AD").gameObject;
-        gem.btn_yes = Child<GenericMenuViewBtn>(gem.go_Yes, "btn_yes");
-        gem.lbl_yes = Child<UILabel>(gem.go_Yes, "lbl_yes");
-        gem.btn_AD = Child<GenericMenuViewBtn>(gem.go_AD, "btn_AD");
-        gem.btn_no = Child<GenericMenuViewBtn>(gem.go_double, "btn_no");
-        gem.lbl_no = Child<UILabel>(gem.go_double, "lbl_no");
-        gem.btn_ok = Child<GenericMenuViewBtn>(gem.go_single, "btn_ok");
-        gem.lbl_ok = Child<UILabel>(gem.go_single, "lbl_ok");
+        // The popups' two layouts.
+        PopupPanels(screens["Popup"], "go_yes", "go_ad", "btn_ad");
+        PopupPanels(screens["Popup_Gem"], "go_Yes", "go_AD", "btn_AD");
+
         // The building previews the shop cells, the level-clear popup and the headstart offer copy.
         var info = (GalleryInfoComponent)screens["Gallery_Info"];
         ui.comp_gallery_info = info;
@@ -86,8 +77,29 @@ public static partial class Scenes
         PopupBtn(cell, "btn_Click");
     }
 
+    /// <summary>A popup's two layouts: yes (or the ad) and no in the double panel, OK in the single one.</summary>
+    static void PopupPanels(Component p, string go_yes, string go_ad, string btn_ad)
+    {
+        GameObject two = Panel(p, "go_double", p.gameObject), one = Panel(p, "go_single", p.gameObject);
+        GameObject yes = Panel(p, go_yes, two), ad = Panel(p, go_ad, two);
+        SceneField(p, "btn_yes", Child<GenericMenuViewBtn>(yes, "btn_yes"));
+        SceneField(p, "lbl_yes", Child<UILabel>(yes, "lbl_yes"));
+        SceneField(p, btn_ad, Child<GenericMenuViewBtn>(ad, btn_ad));
+        SceneField(p, "btn_no", Child<GenericMenuViewBtn>(two, "btn_no"));
+        SceneField(p, "lbl_no", Child<UILabel>(two, "lbl_no"));
+        SceneField(p, "btn_ok", Child<GenericMenuViewBtn>(one, "btn_ok"));
+        SceneField(p, "lbl_ok", Child<UILabel>(one, "lbl_ok"));
+    }
+
+    static GameObject Panel(Component p, string field, GameObject parent)
+    {
+        GameObject go = Child<Transform>(parent, field).gameObject;
+        SceneField(p, field, go);
+        return go;
+    }
+
     static void SceneField(object owner, string field, object value) =>
-        owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner, value);
+        owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(owner, value);
 
     /// <summary>A popup's button as a scene object: a sprite and a collider taking the click.</summary>
     static GameObject PopupBtn(object owner, string field)

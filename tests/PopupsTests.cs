@@ -70,6 +70,8 @@ public class PopupsTests
     {
         // a new player's first continue is a free spin, which Enter starts without an ad
         string output = HostRun.Run(NewGame + Play(150) + "wait 3\nshow\nkey Return\nwait 6\nshow\nquit\n");
+        // on the way, the score mark's level-clear popup was shown and taken
+        Assert.Contains("Log: Level_show_score  level : 1  score:1000 show AD? : False", output);
         Assert.Contains("LogEvent sp_continue_Show_free", output);
         Assert.DoesNotContain("sp_continue_clicked", output);
         Assert.Contains("UIController views: [Game, Wheel]", Shown(output, 1));

@@ -102,12 +102,14 @@ public class ScreensTests
     [Fact]
     public void AThemeIsRefusedWithoutTheGemsThenBoughtWithThemAndItsSceneLoaded()
     {
-        string output = HostRun.Run(Start + "key T\nwait 1\ntap ThemeComponent2.btnset.btn_next\nwait 1\ntap ThemeComponent2.btnset.btn_coin\nwait 1\nshow\n"
+        string output = HostRun.Run(Start + "key T\nwait 1\ntap ThemeComponent2.btnset.btn_next\nwait 1\ntap ThemeComponent2.btnset.btn_iap\nwait 2\n"
+            + "tap ThemeComponent2.btnset.btn_coin\nwait 1\nshow\n"
             + "tap PopupGemComponent.btn_no\nwait 1\nkey Escape\nwait 1\n" + Ads(36) + "key T\nwait 1\ntap ThemeComponent2.btnset.btn_next\nwait 1\n"
             + "tap ThemeComponent2.btnset.btn_coin\nwait 1\nshow\ntap ThemeComponent2.btnset.btn_select\nwait 1\ntap PopupComponent.btn_yes\nwait 4\nshow\n"
             + "key G\nwait 1\nkey DownArrow\nkey Return\nwait 1\nshow\nquit\n");
         Assert.DoesNotContain("Exception:", output);
         string[] shows = output.Split("> show");
+        Assert.Contains("IAP - purchase failed com.example.tilemerge.theme_ru:", output);   // the store answers unpaid
         Assert.Contains("[lbl_msg=not_enough_gems] [lbl_gem=18000]", shows[1]);
         Assert.Contains("[lbl_theme=theme_ru]", shows[2]);
         Assert.DoesNotContain("lbl_coin=", shows[2]);        // owned: the buy buttons gave way to select
