@@ -80,6 +80,8 @@ public static partial class Scenes
     /// <summary>A popup's two layouts: yes (or the ad) and no in the double panel, OK in the single one.</summary>
     static void PopupPanels(Component p, string go_yes, string go_ad, string btn_ad)
     {
+        foreach (string l in new[] { "lbl_msg", "lbl_gem" }) // the message first, as the popups list their labels
+            if (p.GetType().GetField(l) != null) SceneField(p, l, Child<UILabel>(p.gameObject, l));
         GameObject two = Panel(p, "go_double", p.gameObject), one = Panel(p, "go_single", p.gameObject);
         GameObject yes = Panel(p, go_yes, two), ad = Panel(p, go_ad, two);
         SceneField(p, "btn_yes", Child<GenericMenuViewBtn>(yes, "btn_yes"));
