@@ -112,7 +112,7 @@ public class HostSession
                     foreach (object s in stack) views.Add(Convert.ToString(Member(s, "view")));
             sb.AppendLine(ctl + " views: [" + string.Join(", ", views) + "]");
         }
-        foreach (Component screen in LiveDerived("GenericMenuViewComponent").Where(c => c.gameObject.activeInHierarchy))
+        foreach (Component screen in LiveDerived("GenericMenuViewComponent").Where(c => c.gameObject.activeInHierarchy && Member(c, "isShowing") is true))
         {
             sb.Append("screen " + screen.GetType().Name + ":");
             foreach (Component label in screen.GetComponentsInChildren<Component>(false).Where(c => c.GetType().Name == "UILabel"))
