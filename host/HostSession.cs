@@ -107,7 +107,7 @@ public class HostSession
         foreach (string ctl in new[] { "UIController_Global", "UIController" })
         {
             var views = new List<string>();
-            foreach (Component c in Live(ctl))
+            foreach (Component c in Live(ctl).Where(c => ((Behaviour)c).isActiveAndEnabled))
                 if (Member(Member(c, "viewController"), "l_menuStack") is IEnumerable stack)
                     foreach (object s in stack) views.Add(Convert.ToString(Member(s, "view")));
             sb.AppendLine(ctl + " views: [" + string.Join(", ", views) + "]");

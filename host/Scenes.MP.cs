@@ -18,6 +18,38 @@ public static partial class Scenes
         res.l_spr_flaskC = Sprites("flaskC", 4);
     }
 
+    // A skill entry: its name, the details opened by "Details" and closed by "Details_Close", the level rows "Details_Active"
+    // shows (one a character level, hidden while closed), "Close" fading the entry while another's details are open, the demo button in its holder.
+    static MPComponent_Char_Skill_Item SkillItem(GameObject parent, string name)
+    {
+        var item = Child<MPComponent_Char_Skill_Item>(parent, name);
+        GameObject go = item.gameObject;
+        Child<UILabel>(go, "lbl_skill").text = name;
+        item.btn_details = Button(go, "btn_details");
+        item.btn_details_close = Button(go, "btn_details_close");
+        item.btn_demo = Button(Child<Transform>(go, "demo").gameObject, "btn_demo");
+        TweenScale details = Child<TweenScale>(go, "details"), close = details.gameObject.AddComponent<TweenScale>();
+        item.twn_details = details;
+        details.from = close.to = new Vector3(1f, 0f, 1f);
+        TweenScale rows = Child<TweenScale>(details.gameObject, "rows");
+        rows.gameObject.SetActive(false);
+        item.l_lvl_highlight_lbls = Enumerable.Range(1, 10).Select(l => new MPComponent_Char_Skill_Item.LvlHighlight { i_lvl = l, lbl = Child<UILabel>(rows.gameObject, "lbl_lvl" + l) }).ToList();
+        item.anim = go.AddComponent<UITweenerAnimation>();
+        foreach (var (n, t) in new (string, UITweener)[] { ("Details", item.twn_details), ("Details_Close", close), ("Details_Active", rows), ("Close", Faded(go)) })
+        {
+            t.duration = 0.3f;
+            item.anim.l_animations.Add(new UITweenerAnimation.Animation { name = n, twns = { t } });
+        }
+        return item;
+    }
+
+    static TweenColor Faded(GameObject go)
+    {
+        TweenColor t = go.AddComponent<TweenColor>();
+        t.to = new Color(1f, 1f, 1f, 0f);
+        return t;
+    }
+
     static List<Texture2D> Textures(string name, int n) =>
         Enumerable.Range(0, n).Select(i => new Texture2D(2, 2) { name = name + i }).ToList();
 
@@ -27,6 +59,8 @@ public static partial class Scenes
         var chr = (MPComponent_Char)screens["MP_Char"];
         GameObject go = chr.gameObject;
         chr.l_skill = Enumerable.Range(1, Chars.ids.Length).Select(i => Child<MPComponent_Char_Skill_List>(go, "skill_c" + i)).ToList();
+        foreach (MPComponent_Char_Skill_List list in chr.l_skill) // one entry a skill: the demos name two for c1 and c2, three for c3 and c4
+            list.l_items = Enumerable.Range(0, list.name == "skill_c3" || list.name == "skill_c4" ? 3 : 2).Select(j => SkillItem(list.gameObject, list.name + "_" + j)).ToList();
         chr.l_energy_full = Enumerable.Range(0, 3).Select(i => Child<UISprite>(go, "energy_full" + i)).ToList();
         chr.l_energy_used = Enumerable.Range(0, 3).Select(i => Child<UISprite>(go, "energy_used" + i)).ToList();
         chr.l_energy_empty = Enumerable.Range(0, 3).Select(i => Child<UISprite>(go, "energy_empty" + i)).ToList();

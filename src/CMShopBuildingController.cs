@@ -103,7 +103,7 @@ public class BuildShopCellData
                 }
                 else
                 {
-                    UIController.Instance.NewNotEnoughGemPopup(CurPrice());
+                    UIController.Instance.NewNotEnoughGemPopup(CurPrice() - PlayerDataController.Instance.data.i_coins);
                 }
             }
         }

@@ -32,6 +32,8 @@ public class MultiplayerTests
         Assert.Equal(8, Regex.Matches(surv, "lbl_name=").Count); // a score entry and a status line a seat
         Assert.Matches(@"lbl_score=[1-9]", surv.Substring(surv.IndexOf("lbl_name=", 20)));  // the opponents' boards score
         Assert.Matches(@"\n( +-?\d+)* +-[1-4]\b", o);  // stones on the own board
+        Assert.DoesNotContain("lbl_countdown=0.0", o); // no time limit: the countdown is gone once the match runs
+        Assert.DoesNotContain("Logging_In", o); // removed once logged in
         Assert.Contains("mp_finished_game", o);
         Assert.Matches(@"screen MPComponent_Result_Place: \[lbl_\w*=[1-4]\]", o);
         Assert.Matches(@"screen MPComponent_Result: \[lbl_place=1\. \] \[lbl_name=\w+\] \[lbl_reward=\+ 20 MP exp\].*\[lbl_place=4\. \]", o);

@@ -26,7 +26,7 @@ namespace GC
 			if (m_gc.m_state != GameState.Playing) return;
 			f_time += UnityEngine.Time.deltaTime;
 			f_time_wait = f_time < 0 ? -f_time : 0;
-			if (b_time_mp && f_time >= 0) b_time_mp_started = true;
+			b_time_mp_started = b_time_mp = b_time_mp && f_time < 0; // the start's countdown runs until zero; survival has no time limit (f_time_left) to show after
 		}
 
 		/// <summary>
