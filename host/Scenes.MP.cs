@@ -27,7 +27,8 @@ public static partial class Scenes
         Child<UILabel>(go, "lbl_skill").text = name;
         item.btn_details = Button(go, "btn_details");
         item.btn_details_close = Button(go, "btn_details_close");
-        item.btn_demo = Button(Child<Transform>(go, "demo").gameObject, "btn_demo");
+        TweenScale demo = Child<TweenScale>(go, "demo"); // shown with the details, like the level rows
+        item.btn_demo = Button(demo.gameObject, "btn_demo");
         TweenScale details = Child<TweenScale>(go, "details"), close = details.gameObject.AddComponent<TweenScale>();
         item.twn_details = details;
         details.from = close.to = new Vector3(1f, 0f, 1f);
@@ -40,6 +41,7 @@ public static partial class Scenes
             t.duration = 0.3f;
             item.anim.l_animations.Add(new UITweenerAnimation.Animation { name = n, twns = { t } });
         }
+        item.anim.Get("Details_Active").twns.Add(demo);
         return item;
     }
 

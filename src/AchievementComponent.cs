@@ -81,8 +81,6 @@ public class AchievementComponent : GenericMenuViewComponent {
       int i_current = AchievementController.Instance.GetCurrent (AchievementController.l_order[i]);
       if (prof == null)
         continue;
-      // Takes the l_order index, which differs from the grid row once any profile is skipped as
-      // null.
       if (i_centerIndex == -1 && i_current >= prof.i_req)
         i_centerIndex = l_btns.Count;
       AchievementItemView v = Utils.InstantiateTo<AchievementItemView> (grid_item.transform, prefab_item, true);

@@ -55,6 +55,18 @@ public class MultiplayerTests
     }
 
     [Fact]
+    public void ASkillsDemoOpensTheWebViewAndBackClosesIt()
+    {
+        string o = HostRun.Run("wait 3\nkey Escape\nwait 1\ntap StartComponent.btn_mp\nwait 3\ntap MPComponent_Main.btn_public\nwait 2\n" +
+            "tap MPComponent_Char_Skill_Item.btn_details\nwait 1\ntap MPComponent_Char_Skill_Item.btn_demo\nwait 2\nshow\nkey Escape\nwait 2\nshow\nquit\n");
+        string[] shows = o.Split("> show");
+        Assert.Contains("WebView - open https://www.youtube.com/embed/", shows[0]);
+        Assert.Contains("UIController views: [Start, MP_Main, MP_Char, Webview]", shows[1]);
+        Assert.Contains("WebView - close", shows[1]);
+        Assert.Contains("UIController views: [Start, MP_Main, MP_Char]", shows[2]);
+    }
+
+    [Fact]
     public void JoiningAnUnknownRoomIdSaysTheRoomIsNotFound()
     {
         string o = HostRun.Run(ToLobby("tap MPComponent_Main.btn_private\nwait 1\ntap MPComponent_Main.btn_join\n") +

@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Colour conversions between sRGB, CIE XYZ and CIE LAB (D65), and colour helpers. The conversions are
-/// the ones SkyTester carried privately (moved here so that both use one copy).
+/// Colour conversions between sRGB, CIE XYZ and CIE LAB (D65), and colour helpers.
 /// </summary>
 public static class ColorUtils
 {

@@ -10,7 +10,6 @@ public enum UFOReward
     Rewind,
     Upgrade,
     Swap,
-    coin,
     gem_30,
     gem_40,
     gem_50,
