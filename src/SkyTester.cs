@@ -336,7 +336,7 @@ public class SkyTester : SkyAnimationTexture {
 		Apply();
 	}
 
-	Vector3 RGBtoXYZ(Vector3 RGB)
+	public static Vector3 RGBtoXYZ(Vector3 RGB)
 	{
 		float R = RGB.x;
 		float G = RGB.y;
@@ -380,7 +380,7 @@ public class SkyTester : SkyAnimationTexture {
 		return new Vector3(X, Y, Z);
 	}
 
-	Vector3 XYZtoRGB(Vector3 XYZ)
+	public static Vector3 XYZtoRGB(Vector3 XYZ)
 	{		
 		float A = XYZ.x / 100;
 		float B = XYZ.y / 100;
@@ -423,7 +423,7 @@ public class SkyTester : SkyAnimationTexture {
 		return new Vector3(R, G, B);
 	}
 
-	Vector3 XYZtoLAB(Vector3 XYZ)
+	public static Vector3 XYZtoLAB(Vector3 XYZ)
 	{
 		//Reference values for Observer = 2°, Illuminant = D65
 		float Xn = 95.047f;
@@ -468,7 +468,7 @@ public class SkyTester : SkyAnimationTexture {
 		return new Vector3(L, A, B);
 	}
 
-	Vector3 LABtoXYZ(Vector3 LAB)
+	public static Vector3 LABtoXYZ(Vector3 LAB)
 	{
 		float Y = (LAB.x + 16f) / 116f;
 		float X = LAB.y / 500f + Y;
@@ -514,14 +514,14 @@ public class SkyTester : SkyAnimationTexture {
 		return new Vector3(X2, Y2, Z2);
 	}
 
-	Vector3 RGBtoLAB(Vector3 RGB)
+	public static Vector3 RGBtoLAB(Vector3 RGB)
 	{
-		return this.XYZtoLAB(this.RGBtoXYZ(RGB));
+		return XYZtoLAB(RGBtoXYZ(RGB));
 	}
 
-	Vector3 LABtoRGB(Vector3 LAB)
+	public static Vector3 LABtoRGB(Vector3 LAB)
 	{
-		return this.XYZtoRGB(this.LABtoXYZ(LAB));
+		return XYZtoRGB(LABtoXYZ(LAB));
 	}
 
 	[ContextMenu("Log device")]
