@@ -1423,7 +1423,7 @@ public class UIController : GenericMenuViewControllerEnum<UIView, UIBtn>
       
         for (int i = 0; i < l_chances.Count; i++)
         {
-            if (l_chances[i].reward == UFOReward.gem_30 
+            if (l_chances[i].reward == UFOReward.coin 
                 || l_chances[i].reward == UFOReward.gem_40 
                 || l_chances[i].reward == UFOReward.gem_50
 				|| l_chances[i].reward == UFOReward.gem_1000
@@ -1531,7 +1531,7 @@ public class UIController : GenericMenuViewControllerEnum<UIView, UIBtn>
                         RemoveViewOnTop();
                     }
             );
-        }else if(_reward == UFOReward.gem_30
+        }else if(_reward == UFOReward.coin
                 || _reward == UFOReward.gem_40
                 || _reward == UFOReward.gem_50
                 || _reward == UFOReward.gem_1000

@@ -19,6 +19,8 @@ public enum UFOReward
     gem2_3m,
     gem2_10m,
     gem2_30m,
+    // the wheel's smallest gem reward, under the name the wheel's gem checks use
+    coin = gem_30,
 }
 
 /// <summary>
