@@ -814,7 +814,6 @@ namespace GC
                 x_from = _x_from,
                 y_from = _y_from,
                 x_to = UnityEngine.Random.Range(0, m_gc.gc_tileMap.TileMapOf(_playerTo.s_uID).size_x),
-                // y is drawn from size_y (was size_x), as in PassFlask and PassStone
                 y_to = UnityEngine.Random.Range(0, m_gc.gc_tileMap.TileMapOf(_playerTo.s_uID).size_y),
                 bomb_timer = _bomb.f_timer,
                 i_bID = _bID,
