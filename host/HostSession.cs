@@ -129,12 +129,7 @@ public class HostSession
         {
             int sx = cols.Count, sy = ((IList)cols[0]).Count;
             sb.AppendLine("board (top row y max, x across from 0; level, 0 empty; UP slides to the top row, RIGHT to the right column):");
-            for (int y = sy - 1; y >= 0; y--)
-            {
-                var row = new List<string>();
-                for (int x = 0; x < sx; x++) row.Add(Convert.ToString(Member(((IList)cols[x])[y], "level")).PadLeft(4));
-                sb.AppendLine(string.Join("", row));
-            }
+            foreach (string row in Rows(cols)) sb.AppendLine(row);
             // The board view's tiles by cell: level, or "-" for none; "?" after one that is not drawn at that cell.
             object board = Member(Static("ViewController", "Instance"), "tileView_self");
             if (Member(board, "tileViews") is Array tv)
@@ -156,7 +151,29 @@ public class HostSession
                     sb.AppendLine("selecting cells (x, y): " + Member(board, "v2_selected_1") + " " + Member(board, "v2_selected_2"));
             }
         }
+        // In a match, the opponents' boards (the game's ghost players), side by side in seat order.
+        object ghost = Member(Static("GameController", "Instance"), "gc_ghost");
+        if (Member(ghost, "l_IDs") is IList ids && ids.Count > 0 && Static("GameController", "Instance") is object gc && Convert.ToString(Member(gc, "m_mode")) == "Survival")
+        {
+            var boards = new List<List<string>>();
+            foreach (object id in ids)
+                if (Member(Member(ghost.GetType().GetMethod("GetPlayer").Invoke(ghost, new[] { id }), "tileMap"), "ll_tiles") is IList g && g.Count > 0)
+                    boards.Add(Rows(g));
+            sb.AppendLine("opponents' boards (" + string.Join(", ", ids.Cast<object>()) + "):");
+            for (int r = 0; boards.Count > 0 && r < boards.Max(b => b.Count); r++)
+                sb.AppendLine(string.Join("   |", boards.Select(b => r < b.Count ? b[r] : ""))) ;
+        }
         return sb.ToString();
+    }
+
+    // A board's rows, top row (y max) first, x across; each cell's level.
+    static List<string> Rows(IList cols)
+    {
+        var rows = new List<string>();
+        int sy = ((IList)cols[0]).Count;
+        for (int y = sy - 1; y >= 0; y--)
+            rows.Add(string.Concat(Enumerable.Range(0, cols.Count).Select(x => Convert.ToString(Member(((IList)cols[x])[y], "level")).PadLeft(4))));
+        return rows;
     }
 
     // Live components whose type has this name, and those whose type derives from a type of this name.
