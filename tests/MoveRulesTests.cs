@@ -1,14 +1,14 @@
 // The move and merge rules of a single-player board, through GC_TileMap as GameController joins it.
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using GC;
 using UnityEngine;
 using Xunit;
 
 [Collection("engine")]
-public class MoveRulesTests
+public class MoveRulesTests : System.IDisposable
 {
+    readonly HostSession s;
     readonly GameController gc;
     readonly List<MoveEvent> moves = new List<MoveEvent>();
     readonly List<MoveDirection> notMoved = new List<MoveDirection>();
@@ -16,18 +16,17 @@ public class MoveRulesTests
     // A 4x4 game being played, its board given as rows from the top (y = 3) down, x across; 0 is empty.
     public MoveRulesTests()
     {
-        UnityHost.Reset(Directory.CreateTempSubdirectory("rules-").FullName, 1);
-        foreach (var t in new[] { typeof(GameController), typeof(GC_Power) }) // no listeners left from another test's scenes
-            foreach (var f in t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public))
-                if (typeof(System.Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
-        GameController.OnMove = e => moves.Add(e);
-        GameController.OnDidNotMove = d => notMoved.Add(d);
-        new GameObject("PlayerDataController").AddComponent<PlayerDataController>().data = new PlayerData();
-        new GameObject("ThemeController").AddComponent<ThemeController>();
-        gc = new GameObject("GameController").AddComponent<GameController>();
+        HostRun.ClearEvents(typeof(GameController), typeof(GC_Power)); // no listeners left from another test's scenes
+        s = HostRun.Session(HostRun.ToSinglePlayer);
+        gc = GameController.Instance;
+        ViewController.Instance.tileView_self.enabled = false; // the board view leaves the events: it is not told of the tiles set here
+        GameController.OnMove += e => moves.Add(e);
+        GameController.OnDidNotMove += d => notMoved.Add(d);
         gc.gc_tileMap.NewBoard(4, 4);
         gc.SetState(GameState.Playing);
     }
+
+    public void Dispose() => HostRun.End(s);
 
     void Board(params int[][] rows)
     {

@@ -1,7 +1,6 @@
 // Multiplayer: the survival match through the program (title, name, match type, character, skin, lobby, match,
 // results) on the local Photon stand-in, and the pass and bomb rules of GC_Survival in-process.
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using GC;
@@ -11,7 +10,7 @@ using Xunit;
 public class MultiplayerTests
 {
     // Title -> Multiplayer, then the match type's buttons on the main screen, the character and the skin.
-    static string ToLobby(string type) =>
+    internal static string ToLobby(string type) =>
         "wait 3\nkey Escape\nwait 1\ntap StartComponent.btn_mp\nwait 3\n" + type +
         "wait 2\ntap MPComponent_Char.btn_next\nwait 2\ntap MPComponent_Skin_Btn.btn_select\ntap MPComponent_Skin.btn_next\nwait 1\ntap MPComponent_Skin.btn_tut\nwait 3\nshow\n";
 
@@ -92,29 +91,28 @@ public class MultiplayerTests
 
 /// <summary>GC_Survival's passes, bombs and stones on four seats, the own one (index 1) and three AI seats this client runs.</summary>
 [Collection("engine")]
-public class SurvivalRulesTests
+public class SurvivalRulesTests : System.IDisposable
 {
+    readonly HostSession s;
     readonly GameController gc;
     GC_Multiplayer mp => gc.gc_multiplayer;
 
     public SurvivalRulesTests()
     {
-        UnityHost.Reset(Directory.CreateTempSubdirectory("surv-").FullName, 1);
-        foreach (var t in new[] { typeof(GameController), typeof(GC_Ghost), typeof(GC_Survival), typeof(GC_Multiplayer) })
-            foreach (var f in t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public))
-                if (typeof(System.Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
-        new GameObject("PlayerDataController").AddComponent<PlayerDataController>().data = new PlayerData();
-        new GameObject("ThemeController").AddComponent<ThemeController>();
-        gc = new GameObject("GameController").AddComponent<GameController>();
-        gc.m_mode = GameMode.Survival;
+        HostRun.ClearEvents(typeof(GameController), typeof(GC_Ghost), typeof(GC_Survival), typeof(GC_Multiplayer), // no listeners left from another test's scenes
+            typeof(GenericMenuViewControllerEnum<UIView, UIBtn>));
+        // a public match against three AI seats (its "show" left out: PopupsSessionTests reads the shared console meanwhile)
+        s = HostRun.Session(MultiplayerTests.ToLobby("tap MPComponent_Main.btn_public\n").Replace("show\n", "") + "tap MPComponent_Lobby.btn_join_forceStart\nwait 6");
+        gc = GameController.Instance;
         mp.s_selfID = "P1";
         mp.l_players = Enumerable.Range(1, 4).Select(i => new PlayerState { s_uID = i == 1 ? "P1" : "AI_" + i, i_index = i, b_AI = i > 1, s_cID = Chars.wolverine, i_cLvl = 1 }).ToList();
         mp.selfPlayer = mp.l_players[0];
-        mp.Init();
-        gc.gc_ghost.Init();
-        gc.gc_surv.Init();
+        gc.PlaySurvival(4); // the match started afresh on these seats: gc_multiplayer, gc_ghost, gc_surv and the other parts
+        ViewController.Instance.tileView_self.enabled = false; // the board view leaves the events: it is not told of the tiles set here
         gc.gc_tileMap.NewBoard(4, 4);
     }
+
+    public void Dispose() => HostRun.End(s);
 
     TileMap Own => gc.gc_tileMap.self_tileMap;
     int Level(int x, int y) => Own.ll_tiles[x][y].level;

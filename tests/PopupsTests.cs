@@ -140,6 +140,7 @@ public class PopupsTests
 /// rewards are ads until the day's free wheels are spent, then "Show UFO" rolls flyers until one carries an
 /// offer. The session runs on its own copies of the game's assemblies (the game keeps static state).
 /// </summary>
+[Collection("engine")] // it captures the console: no other session may print meanwhile
 public class PopupsSessionTests
 {
     sealed class Fresh : AssemblyLoadContext

@@ -158,7 +158,7 @@ public class ScreensSessionTests
         Assert.False(PlayerData.Instance.b_sfx);
         Assert.False(PlayerData.Instance.b_notif);
         Assert.Equal(0.25f, PlayerData.Instance.f_sen, 3);   // two steps right of the default 0.35: slider 0.375 to 0.625
-        s.Run("quit");
+        HostRun.End(s);
     }
 
     [Fact]
@@ -170,7 +170,7 @@ public class ScreensSessionTests
         UnityEngine.Vector3 top = shop.scroll_new.transform.localPosition;
         Run(s, "key DownArrow\nkey DownArrow\nkey DownArrow\nkey DownArrow\nkey DownArrow\nkey DownArrow\nwait 2");
         Assert.NotEqual(top, shop.scroll_new.transform.localPosition);   // the list shown moved down to the sixth entry
-        s.Run("quit");
+        HostRun.End(s);
     }
 
     [Fact]
@@ -188,7 +188,7 @@ public class ScreensSessionTests
             Assert.True(s.Tap("TopComponent.btn_themeSale"));
             s.Wait(1);
             Assert.Contains("[lbl_theme=theme_uk]", s.Show());
-            s.Run("quit");
+            HostRun.End(s);
         }
         finally { sales.Clear(); }
     }

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using UnityEngine;
 using Xunit;
 
 // The start-up chain, the profile kept across starts and the sky, through the program as it runs.
@@ -61,16 +60,13 @@ public class ServicesRunTests
 
 // Rules the services rest on, in-process against the game's classes.
 [Collection("engine")]
-public class ServicesRuleTests
+public class ServicesRuleTests : IDisposable
 {
-    static PlayerData NewProfile()
-    {
-        UnityHost.Reset(HostRun.NewDataFolder(), 1);
-        PlatformSettings.currentPlatform = PlatformInfo.Defaults()[0];
-        if (PlayerDataController.Instance == null) new GameObject("pdc").AddComponent<PlayerDataController>();
-        PlayerDataController.Instance.data = PlayerData.Default();
-        return PlayerData.Instance;
-    }
+    readonly HostSession s = HostRun.Session("wait 3\nkey Escape\nwait 1"); // a first start, at the title: the program's new profile
+
+    public void Dispose() => HostRun.End(s);
+
+    static PlayerData NewProfile() => PlayerData.Instance;
 
     [Fact]
     public void SalesCutPricesOnlyWhileRunning()
@@ -118,7 +114,7 @@ public class ServicesRuleTests
     public void DailyUfoRefillsWhenItsTimePasses()
     {
         PlayerData p = NewProfile();
-        DailyUfoController d = new GameObject("daily").AddComponent<DailyRewardController>();
+        DailyUfoController d = DailyRewardController.Instance;
         p.d_dailyUfoTime = TimeController.Instance.d_currentTime - 1;
         d.CheckDailyUfo();
         Assert.True(d.b_cachedDailyUfo);
