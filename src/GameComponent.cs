@@ -196,6 +196,7 @@ public class GameComponent : GenericMenuViewComponent {
 			// The cached value must match the label so that LateUpdate does not replay a coin
 			// tween on the first frame.
 			i_coins = PlayerData.Instance.i_coins;
+			twn_coins.enabled = false;
 			
 			// score
 			lbl_hscore.text = PlayerData.Instance.I_hScore.ToString();

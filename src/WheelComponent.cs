@@ -303,6 +303,8 @@ public class WheelComponent : GenericMenuViewComponent
 
 		btn_yes.SetCallback(_yes);
 		btn_no.SetCallback(_no);
+		a_confirm = _yes;
+		a_cancel = _no;
 	}
 
 	/// <summary>

@@ -37,6 +37,15 @@ public class PopupsTests
     }
 
     [Fact]
+    public void BackDeclinesTheItemTheWheelOffers()
+    {
+        // seed 2: the free wheel lands on Remove and asks whether to use it; Back says no
+        string output = HostRun.Run(NewGame + "wait 35\ntap GameComponent.btn_ufo\nwait 2\nkey Return\nwait 6\nkey Escape\nwait 2\nshow\nquit\n", null, 2);
+        Assert.Contains("Remove (4)", output);
+        Assert.Contains("UIController views: [Game]", Shown(output, 1));
+    }
+
+    [Fact]
     public void LevelClearPopupOnANewBuildingGivesItsReward()
     {
         string output = HostRun.Run(NewGame + "swipe UP\nswipe LEFT\nswipe UP\nswipe LEFT\nswipe UP\nswipe LEFT\nwait 1\nshow\ntap CMAchiComponent.btn_ok\nwait 2\nshow\nquit\n");

@@ -88,4 +88,22 @@ public class SinglePlayerTests
         Assert.Equal(Boards(first)[0], Boards(second)[0]);
         Assert.Equal(Label(first, "lbl_score", 0), Label(second, "lbl_score"));
     }
+
+    [Fact]
+    public void GemsEarnedAtTheTitleShowWhenTheGameIsContinued()
+    {
+        // the game left while its gem count still runs; an ad at the title pays 500
+        string output = HostRun.Run("wait 3\ntap ThemeComponent2.btnset.btn_select\nwait 5\ntap StartComponent.btn_sp\nwait 1\ntap PopupComponent.btn_yes\nwait 2\n" + Fill(3)
+            + "key Escape\nwait 2\ntap TopComponent.btn_ads\nwait 1.1\ntap PopupGemComponent.btn_ok\nwait 1\ntap StartComponent.btn_sp\nwait 1\ntap StartComponent.btn_sp_cont\nwait 3\nshow\nquit\n", null, 5);
+        Assert.True(Label(output, "lbl_coins") >= 2500);
+    }
+
+    [Fact]
+    public void TheTutorialReplayedFromTheTitleLeavesTheSavedGame()
+    {
+        string output = HostRun.Run(Start + Tutorial + Fill(3) + "wait 2\nshow\nkey Escape\nwait 2\nkey Escape\nwait 2\ntap StartComponent.btn_tutorial\nwait 2\n" + Tutorial
+            + "wait 1\nkey Escape\nwait 2\ntap StartComponent.btn_sp\nwait 1\ntap StartComponent.btn_sp_cont\nwait 2\nshow\nquit\n");
+        var boards = Boards(output);
+        Assert.Equal(boards[0], boards[1]);
+    }
 }

@@ -24,8 +24,9 @@ namespace GC
 
 		public void Save(Progress _progress)
 		{
-			progress = _progress;
-			PlayerPrefs.SetString(s_key, JsonConvert.SerializeObject(_progress));
+			string _s = JsonConvert.SerializeObject(_progress);
+			progress = JsonConvert.DeserializeObject<Progress>(_s);
+			PlayerPrefs.SetString(s_key, _s);
 			PlayerPrefs.Save();
 		}
 
