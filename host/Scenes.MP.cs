@@ -76,9 +76,14 @@ public static partial class Scenes
         var lobby = (MPComponent_Lobby)screens["MP_Lobby"];
         lobby.l_go_player_empty = Enumerable.Range(1, 4).Select(i => Child<Transform>(lobby.gameObject, "empty" + i).gameObject).ToList();
         lobby.l_display = Enumerable.Range(1, 4).Select(i => Child<MPComponent_Lobby_PlayerDisplay>(lobby.gameObject, "player" + i)).ToList();
-        lobby.btn_start = Child<GenericMenuViewBtn>(lobby.gameObject, "btn_start"); // the host's start: its collider and colours follow the seats
+        lobby.go_start = Child<Transform>(lobby.gameObject, "start").gameObject; // the host's buttons and the joiner's, each shown with its holder
+        lobby.go_join = Child<Transform>(lobby.gameObject, "join").gameObject;
+        (lobby.btn_cancel, lobby.btn_join_cancel, lobby.btn_join_forceStart) = (Button(lobby.go_start, "btn_cancel"), Button(lobby.go_join, "btn_join_cancel"), Button(lobby.go_join, "btn_join_forceStart"));
+        lobby.btn_start = Child<GenericMenuViewBtn>(lobby.go_start, "btn_start"); // the host's start: its collider and colours follow the seats
         lobby.btn_start.gameObject.AddComponent<Collider>();
         lobby.btn_start.gameObject.AddComponent<UIButtonColors>();
+        lobby.go_room_no = Child<Transform>(lobby.gameObject, "room_no").gameObject; // the room number shows with its holder only
+        lobby.lbl_room_no = Child<UILabel>(lobby.go_room_no, "lbl_room_no");
 
         var main = (MPComponent_Main)screens["MP_Main"]; // the name field, its own (the join screen has the other one)
         main.input_name = Child<UIInput>(main.gameObject, "input_name");

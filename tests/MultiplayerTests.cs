@@ -54,6 +54,16 @@ public class MultiplayerTests
     }
 
     [Fact]
+    public void APublicLobbyAfterAPrivateRoomShowsNoRoomNumberNorStart()
+    {
+        string o = HostRun.Run(ToLobby("tap MPComponent_Main.btn_private\nwait 1\ntap MPComponent_Main.btn_host\n") +
+            "tap MPComponent_Lobby.btn_start\nwait 10\nkey Escape\nwait 1\ntap PopupComponent.btn_yes\nwait 3\ntap StartComponent.btn_mp\nwait 3\n" +
+            "tap MPComponent_Main.btn_public\nwait 2\ntap MPComponent_Char.btn_next\nwait 2\ntap MPComponent_Skin.btn_next\nwait 3\nshow\ntap MPComponent_Lobby.btn_start\nquit\n");
+        Assert.Matches(@"screen MPComponent_Lobby: \[lbl_name=\w+\]\n", o.Substring(o.LastIndexOf("> show")));
+        Assert.Contains("tap: MPComponent_Lobby.btn_start is not on screen", o); // nor the host's start
+    }
+
+    [Fact]
     public void ASkillsDemoOpensTheWebViewAndBackClosesIt()
     {
         string o = HostRun.Run("wait 3\nkey Escape\nwait 1\ntap StartComponent.btn_mp\nwait 3\ntap MPComponent_Main.btn_public\nwait 2\n" +
@@ -169,6 +179,14 @@ public class SurvivalRulesTests : System.IDisposable
         Assert.Single(Own.ll_tiles.SelectMany(c => c), t => t.level > 0); // only the new building of the move
         PassState pass = Assert.Single(mp.room.l_pass);
         Assert.Equal(("AI_4", 1, PassState.Type.Stone), (pass.s_to, pass.level, pass.type));
+    }
+
+    [Fact]
+    public void AMatchScoreLeavesTheSinglePlayerHighScore() // no score card pops up in a match
+    {
+        int before = PlayerData.Instance.I_hScore;
+        gc.gc_score.Add(5000);
+        Assert.Equal(before, PlayerData.Instance.I_hScore);
     }
 
     [Fact]

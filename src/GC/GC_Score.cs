@@ -1,7 +1,7 @@
 namespace GC
 {
 	/// <summary>
-	/// Score of the game in progress; the profile's high score follows it.
+	/// Score of the game in progress; the profile's high score follows it in single player.
 	/// </summary>
 	[System.Serializable]
 	public class GC_Score : _Abs
@@ -36,7 +36,7 @@ namespace GC
 		public void Add(int _points)
 		{
 			score += _points;
-			if (m_gc.b_tutorial && !m_gc.b_firstTutorial) return;
+			if (m_gc.b_tutorial && !m_gc.b_firstTutorial || m_gc.m_mode != GameMode.Normal) return;
 			PlayerData.Instance.I_hScore = score;
 			if (score > i_startHighscore) b_newHighscore = true;
 		}
