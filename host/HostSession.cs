@@ -65,7 +65,8 @@ public class HostSession
     {
         int dot = target.IndexOf('.');
         string typeName = dot < 0 ? target : target.Substring(0, dot);
-        Component owner = Live(typeName).FirstOrDefault(c => c.gameObject.activeInHierarchy) ?? Live(typeName).FirstOrDefault();
+        // an active one, on a screen that is showing first
+        Component owner = Live(typeName).Where(c => c.gameObject.activeInHierarchy).OrderByDescending(OnShowingScreen).FirstOrDefault() ?? Live(typeName).FirstOrDefault();
         if (owner == null) { Console.WriteLine("tap: no " + typeName); return false; }
         GameObject go = owner.gameObject;
         if (dot >= 0)
@@ -77,6 +78,13 @@ public class HostSession
         if (go == null || !go.activeInHierarchy) { Console.WriteLine("tap: " + target + " is not on screen"); return false; }
         go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
         return true;
+    }
+
+    static bool OnShowingScreen(Component c)
+    {
+        for (Transform t = c.transform; t != null; t = t.parent)
+            if (t.GetComponents<Component>().Any(s => Member(s, "isShowing") is true)) return true;
+        return false;
     }
 
     /// <summary>A mouse drag on the board. The board is drawn turned by 45 degrees, so UP is up and to the left.</summary>

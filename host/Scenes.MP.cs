@@ -70,6 +70,13 @@ public static partial class Scenes
         chr.ps_refill = Enumerable.Range(0, 3).Select(i => Child<ParticleSystem>(go, "ps_refill" + i)).ToList();
 
         var skin = (MPComponent_Skin)screens["MP_Skin"];
+        // the action buttons, each inside the holder that shows it, and the skin entry's buy buttons inside theirs
+        foreach (var (holder, btn) in new[] { ("go_char_unlock", "btn_char_unlock"), ("go_char_energy", "btn_char_energy_refill"), ("go_char_app", "btn_char_app"), ("go_next", "btn_next") })
+            SceneField(skin, btn, Button(Panel(skin, holder, skin.gameObject), btn));
+        MPComponent_Skin_Btn entry = skin.prefab_char_btn = Child<MPComponent_Skin_Btn>(skin.gameObject, "prefab_char_btn");
+        GameObject buy = Panel(entry, "go_buy", entry.gameObject);
+        foreach (var (holder, btn) in new[] { ("go_buy_IAP", "btn_buy"), ("go_buy_mpCoin", "btn_buy_coin"), ("go_watch_AD", "btn_ad") })
+            SceneField(entry, btn, Button(Panel(entry, holder, buy), btn));
         skin.l_char_energy_left = Enumerable.Range(0, 3).Select(i => Child<UISprite>(skin.gameObject, "energy_left" + i)).ToList();
         skin.ps_refill = Enumerable.Range(0, 3).Select(i => Child<ParticleSystem>(skin.gameObject, "ps_refill" + i)).ToList();
 
@@ -101,6 +108,7 @@ public static partial class Scenes
         // the result page: one row a place, one rematch vote a seat
         var result = (MPComponent_Result)screens["MP_Result"];
         result.l_display = Many<MPComponent_Result_PlayerDisplay>(result.gameObject, "place", 4);
+        foreach (MPComponent_Result_PlayerDisplay row in result.l_display) row.lbl_reward = Child<UILabel>(Panel(row, "go_reward", row.gameObject), "lbl_reward"); // the reward shows with its holder
         result.l_vote = Many<UISprite>(result.gameObject, "vote", 4);
     }
 

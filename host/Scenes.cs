@@ -1,6 +1,7 @@
 // The scenes the code loads by name, declared as the project's components at their root with the few
 // settings the scenes gave them. Loading one creates these objects; the engine stand-in then fills every
-// other still-empty object field with the scene's one instance of that type or a blank placeholder.
+// other still-empty object field with the scene's one instance of that type (of an NGUI or engine type, only
+// one under the field's own object) or a blank placeholder.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -46,8 +47,9 @@ public static partial class Scenes
     // ---- "start": the global UI (title, top bar, settings, shop, theme picker) and the theme loader ----
     static void BuildStart()
     {
-        Add<Camera>("UICamera").gameObject.AddComponent<UICamera>();
+        UICamera cam = Add<Camera>("UICamera").gameObject.AddComponent<UICamera>();
         UIController_Global g = Add<UIController_Global>("UIController_Global");
+        g.cam = cam; // the main UI camera
         g.viewController = g.gameObject.AddComponent<GenericMenuViewController>();
         ViewMap.Apply(g.viewController, true);
         GlobalScreens(Screens(g.viewController, true));

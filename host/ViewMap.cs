@@ -6,7 +6,8 @@ public static class ViewMap
 {
     /// <summary>
     /// Views of UIController's GenericMenuViewController, with the component types each shows.
-    /// A component type is the view's own name unless listed otherwise; "Top" is the shared top bar.
+    /// A component type is the view's own name unless listed otherwise; "Top" is the shared top bar,
+    /// "MP_Top" the MP screens' bar with the MP coins.
     /// </summary>
     public static readonly Dictionary<string, string[]> views = new Dictionary<string, string[]>
     {
@@ -45,16 +46,16 @@ public static class ViewMap
         { "CM_About", new[] { "CM_About" } },
         { "CM_StopCollectingDialog", new[] { "CM_StopCollectingDialog" } },
         { "MP_Top", new[] { "MP_Top" } },
-        { "MP_Main", new[] { "MP_Main", "Top" } },
-        { "MP_Char", new[] { "MP_Char", "Top" } },
-        { "MP_Skin", new[] { "MP_Skin", "Top" } },
+        { "MP_Main", new[] { "MP_Main", "Top", "MP_Top" } },
+        { "MP_Char", new[] { "MP_Char", "Top", "MP_Top" } },
+        { "MP_Skin", new[] { "MP_Skin", "Top", "MP_Top" } },
         { "MP_Lobby", new[] { "MP_Lobby" } },
         { "MP_Join", new[] { "MP_Join" } },
         { "MP_Search", new[] { "MP_Search" } },
         { "MP_Start", new[] { "MP_Start" } },
         { "MP_Result", new[] { "MP_Result" } },
         { "MP_Result_Place", new[] { "MP_Result_Place", "Top" } },
-        { "MP_Result_Char", new[] { "MP_Result_Char" } },
+        { "MP_Result_Char", new[] { "MP_Result_Char", "MP_Top" } },
         { "MP_Result_Lvl", new[] { "MP_Result_Lvl" } },
         { "MP_WinBonus", new[] { "MP_WinBonus" } },
         { "Surv_Result", new[] { "Surv_Result" } },

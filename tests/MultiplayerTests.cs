@@ -20,10 +20,11 @@ public class MultiplayerTests
     [Fact]
     public void PublicMatchAgainstThreeAISeatsRunsToTheResultsAndBackToTheTitle()
     {
+        string data = HostRun.NewDataFolder();
         string o = HostRun.Run(ToLobby("tap MPComponent_Main.btn_name\ntype \b\b\b\bAlice\nkey Return\nwait 1\ntap MPComponent_Main.btn_public\n") +
             "tap MPComponent_Lobby.btn_join_forceStart\nwait 6\n" + Swipes(25) + "show\nwait 120\nshow\n" +
             "tap MPComponent_Result_Place.btn_next\nwait 6\nshow\ntap MPComponent_Result.btn_public_next\nwait 6\nshow\n" +
-            "tap MPComponent_Result_Lvl.btn_next\nwait 6\nshow\ntap MPComponent_Result_Char.btn_home\nwait 3\nshow\nquit\n");
+            "tap MPComponent_Result_Lvl.btn_next\nwait 6\nshow\ntap MPComponent_Result_Char.btn_home\nwait 3\nshow\nquit\n", data);
         Assert.DoesNotContain("Exception:", o);
         Assert.Contains("screen MPComponent_Lobby: [lbl_name=Alice]", o);
         Assert.Contains("mp_started_game_1", o); // one human, three AI seats
@@ -35,11 +36,25 @@ public class MultiplayerTests
         Assert.DoesNotContain("Logging_In", o); // removed once logged in
         Assert.Contains("mp_finished_game", o);
         Assert.Matches(@"screen MPComponent_Result_Place: \[lbl_\w*=[1-4]\]", o);
-        Assert.Matches(@"screen MPComponent_Result: \[lbl_place=1\. \] \[lbl_name=\w+\] \[lbl_reward=\+ 20 MP exp\].*\[lbl_place=4\. \]", o);
+        Assert.Matches(@"screen MPComponent_Result: \[lbl_reward=\+ 20 MP exp\] \[lbl_place=1\. \] \[lbl_name=\w+\].*\[lbl_place=4\. \]", o);
         Assert.Matches(@"screen MPComponent_Result_Lvl: \[lbl_lvl=\d+\]", o);
-        Assert.Matches(@"screen MPComponent_Result_Char: \[lbl_coin_gain=\+\d+\]", o);
+        string mpCoins = Regex.Match(o, @"screen MPComponent_Result_Char: \[lbl_coin_gain=\+(\d+)\]").Groups[1].Value;
+        Assert.Matches(@"screen MPComponent_Top: \[lbl_coin=\d+\] \[lbl_mpCoin=" + mpCoins + @"\]\n(.*\n)?screen MPComponent_Result_Char:", o); // the MP top bar with the coins earned
         Assert.EndsWith("Start]", Regex.Matches(o, @"UIController views: \[.*\]").Last().Value);
         Assert.Contains("screen StartComponent:", o.Substring(o.LastIndexOf("> show")));
+        string again = HostRun.Run("wait 3\nkey Escape\nwait 1\ntap StartComponent.btn_mp\nwait 3\nshow\nquit\n", data); // the next start keeps them
+        Assert.Matches(@"screen MPComponent_Top: \[lbl_coin=\d+\] \[lbl_mpCoin=" + mpCoins + @"\]", again);
+    }
+
+    [Fact]
+    public void TheSkinScreensKeysChooseTheSecondSkinAndEnterWatchesAnAdTowardsIt()
+    {
+        string o = HostRun.Run("wait 3\nkey Escape\nwait 1\ntap StartComponent.btn_mp\nwait 3\ntap MPComponent_Main.btn_public\nwait 2\ntap MPComponent_Char.btn_next\nwait 2\n" +
+            "key RightArrow\nwait 0.5\nkey UpArrow\nwait 0.5\nkey LeftArrow\nwait 0.5\nkey Return\nwait 1\nshow\nkey DownArrow\nwait 0.5\nkey Return\nwait 2\nshow\nquit\n");
+        string[] shows = o.Split("> show");
+        Assert.DoesNotContain("Exception:", o);
+        Assert.Contains("[lbl_char=char_us_1_skin_2] [lbl_AD_remaining=5]", shows[1]); // Go, up to the last skin, left to the second
+        Assert.Contains("[lbl_char=char_us_1_skin_2] [lbl_AD_remaining=4]", shows[2]); // down to its ad button: one of five ads watched
     }
 
     [Fact]

@@ -1,6 +1,7 @@
 // The menu screens run from the title screen as a player would: title, top bar, settings, shop, theme
 // picker, gallery and achievements.
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 public class ScreensTests
@@ -118,16 +119,18 @@ public class ScreensTests
     }
 
     [Fact]
-    public void AReachedAchievementIsClaimedAndTheGalleryOpensABuildingsDetail()
+    public void AReachedAchievementIsClaimedAndTheGalleryOpensABuildingsDetailThatLeavesTheShopsProducts()
     {
         string output = HostRun.Run(Start + Ads(10) + "key A\nwait 1\nshow\n" + Keys("DownArrow", 22) + "key Return\nwait 2\nshow\nkey Escape\nwait 1\n"
-            + "key G\nwait 1\nkey DownArrow\nkey RightArrow\nkey Return\nwait 1\nshow\nquit\n");
+            + "key G\nwait 1\nkey DownArrow\nkey RightArrow\nkey Return\nwait 1\nshow\ntap GalleryInfoComponent.btn_close\nwait 1\nkey Escape\nwait 1\n"
+            + "tap StartComponent.btn_sp\nwait 1\ntap PopupComponent.btn_yes\nwait 3\ntap GameComponent.btn_coins\nwait 1\nshow\nquit\n");
         Assert.DoesNotContain("Exception:", output);
         string[] shows = output.Split("> show");
         Assert.Contains("[lbl_name=a5] [lbl_progress_current=10/10]", shows[1]);  // ten ads watched
         Assert.Contains("[lbl_name=a5] [lbl_progress_current=0/10]", shows[2]);
         Assert.Contains("UIController views: [Start, Gallery, Gallery_Info]", shows[3]);
         Assert.Contains("[lbl_name=building_name_2_us]", shows[3]);
+        Assert.Equal(10, Regex.Matches(shows[4], "lbl_d=com.example.tilemerge").Count); // the shop still lists its ten products
     }
 }
 

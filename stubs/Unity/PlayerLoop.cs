@@ -395,7 +395,8 @@ namespace UnityEngine
                             }
                     s_found[ft] = hit = n == 1 ? found : nOwn == 1 ? own : null;
                 }
-                if (hit != null) return hit;
+                // an NGUI or engine object: the scene linked it only within the owner's own object
+                if (hit != null && (ft.Assembly != typeof(Object).Assembly || hit.transform.IsChildOf(owner.transform))) return hit;
             }
             if (depth >= 3) return null;
             if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))
