@@ -278,7 +278,7 @@ public class PUNConnection : MonoBehaviour
         }
         else if (m_mode == Mode.Join || m_mode == Mode.Rejoin)
         {
-            PhotonNetwork.JoinRoom(s_roomID);
+            if (!PhotonNetwork.JoinRoom(s_roomID)) OnPhotonJoinRoomFailed(null);
         }
     }
 
