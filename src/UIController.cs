@@ -2201,7 +2201,7 @@ public class UIController : GenericMenuViewControllerEnum<UIView, UIBtn>
 		}
 	}
 	public void Ach_Claim_Success (string _s, bool _local) {
-		if (_local) {
+		if (_local || ClientServerController.Instance.b_dryRun || !ClientServerController.Instance.b_isLoggedIn) {
 			AchievementController.Instance.GetRewardAndReset(_s, false);
 		} else
 			AchievementController.Instance.GetLocalRewardOnly (_s);

@@ -6,10 +6,10 @@ using Xunit;
 public class ScreensTests
 {
     // the first start's free theme: the one shown (US) is taken
-    const string Start = "wait 3\ntap ThemeComponent2.btnset.btn_select\nwait 4\n";
+    internal const string Start = "wait 3\ntap ThemeComponent2.btnset.btn_select\nwait 4\n";
 
-    static string Ads(int n) => string.Concat(Enumerable.Repeat("tap TopComponent.btn_ads\nwait 1.1\ntap PopupGemComponent.btn_ok\nwait 0.3\n", n));
-    static string Keys(string key, int n) => string.Concat(Enumerable.Repeat("key " + key + "\n", n));
+    internal static string Ads(int n) => string.Concat(Enumerable.Repeat("tap TopComponent.btn_ads\nwait 1.1\ntap PopupGemComponent.btn_ok\nwait 0.3\n", n));
+    internal static string Keys(string key, int n) => string.Concat(Enumerable.Repeat("key " + key + "\n", n));
 
     [Fact]
     public void TopBarHotkeysOpenTheirScreensAndBackFromStartOpensTheQuitScreen()
@@ -158,6 +158,17 @@ public class ScreensSessionTests
         Assert.False(PlayerData.Instance.b_sfx);
         Assert.False(PlayerData.Instance.b_notif);
         Assert.Equal(0.25f, PlayerData.Instance.f_sen, 3);   // two steps right of the default 0.35: slider 0.375 to 0.625
+        HostRun.End(s);
+    }
+
+    [Fact]
+    public void AnAchievementsMPCoinsArePaidAndSavedWhileTheServerIsInDryRun()
+    {
+        string data = HostRun.NewDataFolder();
+        HostRun.Run(ScreensTests.Start + ScreensTests.Ads(10) + "key A\nwait 1\n" + ScreensTests.Keys("DownArrow", 22) + "key Return\nwait 2\nquit\n", data); // a5 claimed
+        var s = new HostSession(data, 1);
+        Run(s, "wait 3");
+        Assert.Equal(100, PlayerData.Instance.i_mpCoins);
         HostRun.End(s);
     }
 
