@@ -139,8 +139,8 @@ public class InitializationController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Runs once the states are available. The IAP, server, time and achievement controllers start
-    /// in this order on the same frame.
+    /// Runs once the states are available. The IAP, server, time, achievement and ads controllers
+    /// start in this order on the same frame.
     /// </summary>
     public System.Collections.IEnumerator _Init2ndStage()
     {
@@ -149,6 +149,7 @@ public class InitializationController : MonoBehaviour {
         TimeController.Instance.Init();
 
         AchievementController.Instance.Init();
+        AdsController.Instance.CanShowIncentivizedAd(); // created here, it loads the first ads
         yield return null;
         if (!PlayerData.Instance.b_remove_ads)
         {            
