@@ -182,6 +182,25 @@ public class SurvivalRulesTests : System.IDisposable
     }
 
     [Fact]
+    public void AChargedBombIsPassedAfterTheMovesEventSoTheBoardViewKeepsStep()
+    {
+        gc.SetState(GameState.Playing);
+        gc.gc_time.f_time = 1f; // bombs charge once the match clock runs
+        int bID = mp.NewBombID(2);
+        gc.gc_tileMap.AddBomb(Own, gc.gc_tileMap.d_self_tileInstances, 0, 0, -99, new List<CreateEventInfo>(), bID, CreateType.Pass);
+        mp.AddOrUpdateBomb(bID, 0, DebugSettings.Instance.i_surv_bomb_pass_swipes - 1); // this move charges it full
+        Put(3, 3, 1);
+        var events = new List<string>();
+        System.Action<MoveEvent> mv = e => events.Add("move");
+        System.Action<RemoveEvent> rm = e => events.Add("remove");
+        GameController.OnMove += mv; GameController.OnRemove += rm;
+        Assert.True(gc.gc_tileMap.Move("P1", MoveDirection.LEFT));
+        GameController.OnMove -= mv; GameController.OnRemove -= rm;
+        Assert.Equal(new[] { "move", "remove" }, events); // the bomb leaves the board after the move
+        Assert.Equal(PassState.Type.Bomb, Assert.Single(mp.room.l_pass).type);
+    }
+
+    [Fact]
     public void AMatchScoreLeavesTheSinglePlayerHighScore() // no score card pops up in a match
     {
         int before = PlayerData.Instance.I_hScore;

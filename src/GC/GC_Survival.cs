@@ -322,8 +322,9 @@ namespace GC
         }
 
         /// <summary>
-        /// Runs after a move's merges. It resets the idle timer, consumes or weakens stones, and
-        /// charges bombs. Removes and level changes go into _mvArg, not into separate events.
+        /// Runs after a move's merges. It resets the idle timer and consumes or weakens stones (the
+        /// bombs are charged after the move's event, in UpdateStoneFromMergesAfter). Removes and level
+        /// changes go into _mvArg, not into separate events.
         /// </summary>
         public void UpdateStoneFromMerges(TileMap _tileMap, Dictionary<string, Tile> _d_tileInstances, MoveArg _mvArg, string _playerID)
         {
@@ -385,7 +386,10 @@ namespace GC
                     }
                 }
             }
+        }
 
+        public void UpdateStoneFromMergesAfter(TileMap _tileMap, Dictionary<string, Tile> _d_tileInstances, MoveArg _mvArg, string _playerID)
+        {
             // If bomb exist, add bomb charge
             if (m_gc.gc_multiplayer.IsAuthoritative(_playerID)
                 && m_gc.gc_time.f_time > 0
@@ -414,11 +418,6 @@ namespace GC
                     }
                 }
             }
-        }
-
-        public void UpdateStoneFromMergesAfter(TileMap _tileMap, Dictionary<string, Tile> _d_tileInstances, MoveArg _mvArg, string _playerID)
-        {
-
         }
 
         public void PassFlask(string _from, int _x_from, int _y_from, int _type, int _stype)

@@ -265,7 +265,8 @@ namespace GC
 		/// One swipe on a board this client simulates (the own board, or an AI board on the host):
 		/// slide and merge, score and gems for the own merges, the survival stone/bomb rules and the
 		/// flash skill, one new building, then the move event (GameController.OnMove for the own
-		/// board, GC_Ghost.OnMove for another). The own move is kept for Rewind.
+		/// board, GC_Ghost.OnMove for another) and the bombs charged and passed. The own move is kept
+		/// for Rewind.
 		/// </summary>
 		public bool Move(string _uID, MoveDirection _dir)
 		{
@@ -322,6 +323,7 @@ namespace GC
 			{
 				if (GC_Ghost.OnMove != null) GC_Ghost.OnMove(_uID, _ev);
 			}
+			if (_surv) m_gc.gc_surv.UpdateStoneFromMergesAfter(_tileMap, _d_tileInstances, _arg, _uID);
 
 			if (_self) m_gc.Changed();
 			return true;
