@@ -188,6 +188,7 @@ public class SettingsComponent : GenericMenuViewComponent
 
 
         i_reset_count = 0;
+        btn_reset.SetCallback(Reset);
 
         // layer0
         l_btns.Add(btn_close);
