@@ -196,10 +196,11 @@ public class PUNConnection : MonoBehaviour
             if (mp.HasPlayerByIndex(i)) continue;
 
             string _cID = Chars.ids[UnityEngine.Random.Range(0, Chars.ids.Length)];
+            string[] _names = Array.FindAll(AI_NAMES, __n => !mp.l_players.Exists(__x => __x.s_name == __n)); // names not yet taken in the room
             mp.l_players.Add(new PlayerState()
             {
                 s_uID = "AI_" + i,
-                s_name = AI_NAMES[UnityEngine.Random.Range(0, AI_NAMES.Length)],
+                s_name = _names[UnityEngine.Random.Range(0, _names.Length)],
                 i_index = i,
                 s_cID = _cID,
                 s_sID = GameUtils.DefaultSkin(_cID),
