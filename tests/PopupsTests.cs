@@ -91,14 +91,14 @@ public class PopupsTests
     [Fact]
     public void HeadstartOfferGivesDoubleCoinsAndTheFifthBringsTheBundle()
     {
-        // the tutorial game, its free theme, then five new games each offering the headstart
-        const string again = "key Escape\nwait 1\ntap StartComponent.btn_sp\nwait 1\ntap StartComponent.btn_sp_new\nwait 1\ntap HeadstartComponent_DC.btn_ok\nwait 3\n";
+        // the tutorial game, its free theme, then five new games each offering the headstart (twenty minutes apart: offered again under ten minutes left)
+        const string again = "key Escape\nwait 1200\ntap StartComponent.btn_sp\nwait 1\ntap StartComponent.btn_sp_new\nwait 1\ntap HeadstartComponent_DC.btn_ok\nwait 3\n";
         string output = HostRun.Run(NewGame + Play(5) + "key Escape\nwait 1\nkey Return\nwait 6\ntap StartComponent.btn_sp\nwait 1\nshow\n" +
             "tap HeadstartComponent_DC.btn_ok\nwait 3\nshow\n" + again + again + again + again + "show\ntap PopupPackageComponent.btn_ok\nwait 2\nquit\n");
         Assert.Contains("UIController views: [Game, Headstart_DC]", Shown(output, 1));
         Assert.Contains("[lbl_msg=headStart_doubleCoin]", Shown(output, 1));
         Assert.Contains("UIController views: [Game]", Shown(output, 2));
-        Assert.Contains("[lbl_double_coin=09:5", Shown(output, 2));
+        Assert.Contains("[lbl_double_coin=29:5", Shown(output, 2));
         // each headstart counts once: the bundle comes with the fifth (config i_rec_bundle1)
         string before = output.Split("Ask bundle 1")[0];
         Assert.Equal(5, before.Split("Log: sp_hs_gem_clicked").Length - 1);

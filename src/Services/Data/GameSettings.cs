@@ -82,7 +82,7 @@ public class GameSettings
     /// <summary>
     /// Minutes of double gems from the head start.
     /// </summary>
-    public int i_headstart_dc_min = 10;
+    public int i_headstart_dc_min = 30;
     #endregion
 
     #region UFO
