@@ -7,10 +7,10 @@ using Xunit;
 public class ScreensTests
 {
     // the first start's free theme: the one shown (US) is taken
-    internal const string Start = "wait 3\ntap ThemeComponent2.btnset.btn_select\nwait 4\n";
+    const string Start = "wait 3\ntap ThemeComponent2.btnset.btn_select\nwait 4\n";
 
-    internal static string Ads(int n) => string.Concat(Enumerable.Repeat("tap TopComponent.btn_ads\nwait 1.1\ntap PopupGemComponent.btn_ok\nwait 0.3\n", n));
-    internal static string Keys(string key, int n) => string.Concat(Enumerable.Repeat("key " + key + "\n", n));
+    static string Ads(int n) => string.Concat(Enumerable.Repeat("tap TopComponent.btn_ads\nwait 1.1\ntap PopupGemComponent.btn_ok\nwait 0.3\n", n));
+    static string Keys(string key, int n) => string.Concat(Enumerable.Repeat("key " + key + "\n", n));
 
     [Fact]
     public void TopBarHotkeysOpenTheirScreensAndBackFromStartOpensTheQuitScreen()
@@ -119,18 +119,27 @@ public class ScreensTests
     }
 
     [Fact]
-    public void AReachedAchievementIsClaimedAndTheGalleryOpensABuildingsDetailThatLeavesTheShopsProducts()
+    public void AReachedAchievementIsClaimedAndPaysItsMPCoins()
     {
         string output = HostRun.Run(Start + Ads(10) + "key A\nwait 1\nshow\n" + Keys("DownArrow", 22) + "key Return\nwait 2\nshow\nkey Escape\nwait 1\n"
-            + "key G\nwait 1\nkey DownArrow\nkey RightArrow\nkey Return\nwait 1\nshow\ntap GalleryInfoComponent.btn_close\nwait 1\nkey Escape\nwait 1\n"
-            + "tap StartComponent.btn_sp\nwait 1\ntap PopupComponent.btn_yes\nwait 3\ntap GameComponent.btn_coins\nwait 1\nshow\nquit\n");
+            + "tap StartComponent.btn_mp\nwait 3\nshow\nquit\n");
         Assert.DoesNotContain("Exception:", output);
         string[] shows = output.Split("> show");
         Assert.Contains("[lbl_name=a5] [lbl_progress_current=10/10]", shows[1]);  // ten ads watched
         Assert.Contains("[lbl_name=a5] [lbl_progress_current=0/10]", shows[2]);
-        Assert.Contains("UIController views: [Start, Gallery, Gallery_Info]", shows[3]);
-        Assert.Contains("[lbl_name=building_name_2_us]", shows[3]);
-        Assert.Equal(10, Regex.Matches(shows[4], "lbl_d=com.example.tilemerge").Count); // the shop still lists its ten products
+        Assert.Matches(@"screen MPComponent_Top: \[lbl_coin=\d+\] \[lbl_mpCoin=100\]", shows[3]); // a5's MP coins, paid here while the server is in dry run
+    }
+
+    [Fact]
+    public void TheGalleryOpensABuildingsDetailThatLeavesTheShopsProducts()
+    {
+        string output = HostRun.Run(Start + "key G\nwait 1\nkey DownArrow\nkey RightArrow\nkey Return\nwait 1\nshow\ntap GalleryInfoComponent.btn_close\nwait 1\nkey Escape\nwait 1\n"
+            + "tap StartComponent.btn_sp\nwait 1\ntap PopupComponent.btn_yes\nwait 3\ntap GameComponent.btn_coins\nwait 1\nshow\nquit\n");
+        Assert.DoesNotContain("Exception:", output);
+        string[] shows = output.Split("> show");
+        Assert.Contains("UIController views: [Start, Gallery, Gallery_Info]", shows[1]);
+        Assert.Contains("[lbl_name=building_name_2_us]", shows[1]);
+        Assert.Equal(10, Regex.Matches(shows[2], "lbl_d=com.example.tilemerge").Count); // the shop still lists its ten products
     }
 }
 
@@ -161,17 +170,6 @@ public class ScreensSessionTests
         Assert.False(PlayerData.Instance.b_sfx);
         Assert.False(PlayerData.Instance.b_notif);
         Assert.Equal(0.25f, PlayerData.Instance.f_sen, 3);   // two steps right of the default 0.35: slider 0.375 to 0.625
-        HostRun.End(s);
-    }
-
-    [Fact]
-    public void AnAchievementsMPCoinsArePaidAndSavedWhileTheServerIsInDryRun()
-    {
-        string data = HostRun.NewDataFolder();
-        HostRun.Run(ScreensTests.Start + ScreensTests.Ads(10) + "key A\nwait 1\n" + ScreensTests.Keys("DownArrow", 22) + "key Return\nwait 2\nquit\n", data); // a5 claimed
-        var s = new HostSession(data, 1);
-        Run(s, "wait 3");
-        Assert.Equal(100, PlayerData.Instance.i_mpCoins);
         HostRun.End(s);
     }
 
