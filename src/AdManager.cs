@@ -31,6 +31,7 @@ public class AdmobController : AdNetworkController
 
     private bool _isIncentivizedAdAvaiCalled = false;
     private bool _cachedVideoLoaded = false;
+    private BannerPosition _bannerPosition = BannerPosition.Top;
 
     AdmobController()
     {
@@ -192,6 +193,7 @@ public class AdmobController : AdNetworkController
 
     public override void showBannerAd(BannerPosition position, string adTag = "Default")
     {
+        _bannerPosition = position;
         RequestBanner();
     }
 
@@ -218,8 +220,8 @@ public class AdmobController : AdNetworkController
             adBannerView.Destroy();
         }
 
-        // Create a 320x50 banner at the top of the screen.
-        adBannerView = new GoogleMobileAds.Api.BannerView(unitId_Banner, GoogleMobileAds.Api.AdSize.Banner, GoogleMobileAds.Api.AdPosition.Top);
+        // Create a 320x50 banner at the requested edge of the screen.
+        adBannerView = new GoogleMobileAds.Api.BannerView(unitId_Banner, GoogleMobileAds.Api.AdSize.Banner, _bannerPosition == BannerPosition.Bottom ? GoogleMobileAds.Api.AdPosition.Bottom : GoogleMobileAds.Api.AdPosition.Top);
 
         // Called when an ad request has successfully loaded.
         adBannerView.OnAdLoaded += this.HandleAdLoaded;
