@@ -9,7 +9,7 @@ public class BlitCamera : MonoBehaviour
 	void OnRenderImage(RenderTexture src, RenderTexture dest)
 	{
 		// Draws rt through mat rather than the camera's src image.
-		Graphics.Blit(rt, mat);
+		Graphics.Blit(rt, dest, mat);
 	}
 	
 	public void addListeners() {}
