@@ -51,7 +51,7 @@ public class CMStopCollectingComponent : GenericMenuViewComponent
             return;
 
         // Any key or any touch while showing closes the dialog, once the start delay has passed.
-        if (Input.anyKeyDown)
+        if (Input.anyKeyDown && isShowing)
         {
             UIController.Instance.RemoveAllViews(UIView.CM_StopCollectingDialog);
         }
