@@ -1047,6 +1047,11 @@ public class ClientServerController : MonoBehaviour {
 	/// <param name="_success">_success.</param>
 	/// <param name="_failure">_failure.</param>
 	private void HandleFinishedRequest(HTTPRequest originalRequest, HTTPResponse response, Action _success, Action<int, string> _failure) {
+		if (response == null) {
+			Debug.LogError ("CSC HandleFinishedRequest: no response, state " + originalRequest.State);
+			Ixnonia.Utils.Callback (_failure, 0, "Request failed: " + originalRequest.State);
+			return;
+		}
 		Debug.Log ("CSC HandleFinishedRequest: " + response.StatusCode + " " + response.Message);
 		Debug.Log (response.DataAsText);
 
