@@ -49,7 +49,7 @@ public class EnvironmentController_Base : MonoBehaviour
         currentTimeOfDay = TimeOfDay.Init;
         StopAllEffects();
 
-        if (GameController.Instance.IsPlaying && GameController.Instance.m_mode == GameMode.Play)
+        if (GameController.Instance == null || (GameController.Instance.IsPlaying && GameController.Instance.m_mode == GameMode.Play))
         {
             UpdateEffects();
         }
@@ -394,7 +394,7 @@ public class EnvironmentController_Base : MonoBehaviour
 
         public void UpdateColor(EnvironmentController_Base _env)
         {
-            if (!b_active) return;
+            if (!b_active || !b_updateColor) return;
 
             // Renderers are gathered once. Particle systems without a UIUnityRenderer are skipped,
             // not errors.
