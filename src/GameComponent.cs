@@ -152,7 +152,7 @@ public class GameComponent : GenericMenuViewComponent {
 			if (btn_BuyBuild) {
 				// Logs a different event when the guide tip is visible, so clicks that come from
 				// the tip can be counted apart from plain clicks.
-				UIEventListener.Get(btn_BuyBuild).onClick += (go) => {
+				UIEventListener.Get(btn_BuyBuild).onClick = (go) => {
 					AudioSet.playGenericSFX();
 
 					if (tip_BuyBuild && tip_BuyBuild.activeSelf) {

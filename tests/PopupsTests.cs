@@ -61,7 +61,8 @@ public class PopupsTests
     public void BuildingShopPlacesTheBoughtBuildingAndTakesItsPrice()
     {
         string output = HostRun.Run(NewGame + Play(40) + "wait 3\ntap GameComponent.btn_BuyBuild\nwait 1\nshow\n" +
-            "tap CMBuyBuildingCell.btn_Click\nwait 1\nkey RightArrow\nwait 1\ntap GameComponent.btn_confirm\nwait 2\nshow\nquit\n");
+            "tap CMBuyBuildingCell.btn_Click\nwait 1\nkey RightArrow\nwait 1\ntap GameComponent.btn_confirm\nwait 2\nshow\n" +
+            "tap TopComponent.btn_home\nwait 2\nkey Escape\nwait 1\ntap StartComponent.btn_sp\nwait 1\ntap StartComponent.btn_sp_cont\nwait 2\ntap GameComponent.btn_BuyBuild\nquit\n");
         string shop = Shown(output, 1), after = Shown(output, 2);
         Assert.Contains("UIController views: [Game, CM_BuyBuilding]", shop);
         Assert.Contains("[lbl_buycost=x20] [lbl_buildlevel=Lv.5] [lbl_buycost=x40] [lbl_buildlevel=Lv.6]", shop);
@@ -69,6 +70,7 @@ public class PopupsTests
         int before = int.Parse(Regex.Match(shop, @"lbl_coins=(\d+)").Groups[1].Value);
         Assert.Contains("lbl_coins=" + (before - 20) + "]", after);
         Assert.Equal(CountFives(shop) + 1, CountFives(after));
+        Assert.Single(Regex.Matches(output.Substring(output.LastIndexOf("btn_sp_cont")), @"LogEvent Shop_icon\b")); // the continued game's button opens the shop once
     }
 
     // Level-5 buildings on the board (the model's rows, before the view's).
