@@ -230,6 +230,7 @@ public class MPComponent_Char : GenericMenuViewComponent
 		{
 			l_mats.Add(KeyboardMatrix.Both());
 		}
+		RefreshPanel();
 		// Every character button except the last four links Down to the button four slots further
 		// on. With 10 character buttons (slots 3-12) this covers slots 3-8.
 		for(int i = 3; i < l_btns.Count - 4; i ++)
@@ -611,7 +612,7 @@ public class MPComponent_Char : GenericMenuViewComponent
 		// depends on which panel is showing. For the US button at i = 1, Up is -3 when the unlock
 		// panel is active, which lands on slot 1 (unlock), and -2 when the energy panel is active,
 		// which lands on slot 2 (refill).
-		for(int i = 0, _i = GameSettings.Instance.CharIDListByGameID(Games.US).Count; i < _i; i ++)
+		for(int i = 0, _i = GameSettings.Instance.CharIDListByGameID(Games.US).Count; i < _i && i + 3 < l_mats.Count; i ++)
 		{
 			if(go_char_unlock.activeInHierarchy)
 			{
