@@ -41,7 +41,7 @@ public class MPComponent_Char_Btn : UnityEngine.MonoBehaviour
         go_lockBubble.SetActive(GameUtils.IsCharLocked(s_cID));
         go_selected.SetActive(_selected);
         // The sale badge only applies to locked characters; unlocked ones always hide it and clear
-        // no countdown here.
+        // their countdown here.
         if (GameUtils.IsCharLocked(s_cID))
         {
             go_lockBubble.SetActive(true);
@@ -66,6 +66,7 @@ public class MPComponent_Char_Btn : UnityEngine.MonoBehaviour
         {
             go_lockBubble.SetActive(false);
             go_sale.SetActive(false);
+            sale = null;
         }
     }
 
