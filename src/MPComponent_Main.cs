@@ -173,9 +173,16 @@ public class MPComponent_Main : GenericMenuViewComponent
         l_mats.Add(KeyboardMatrix.Vertical().SetPriority(1).SetLeft(1));
         l_mats.Add(KeyboardMatrix.Vertical().SetRight(-1).SetUp(-5));
 
-        // Resets the back button's links to the public layout; ShowCustom switches them when the
-        // private panel is open.
-        l_mats[6].SetRight(-1).SetUp(-5);
+        // Sets the back button's links for the panel being opened; ShowCustom switches them when
+        // the panel changes.
+        if (b_public)
+        {
+            l_mats[6].SetRight(-1).SetUp(-5);
+        }
+        else
+        {
+            l_mats[6].SetRight(-3).SetUp(-4);
+        }
 
         // Sprites are cached once so LateUpdate can tint the focused button each frame without
         // searching.
