@@ -79,9 +79,8 @@ public class MPComponent_Result : GenericMenuViewComponent
 
         for (int i = 0; i < l_display.Count; i++)
         {
-            // Empty seats are hidden. A display index beyond l_players does not pass this check
-            // and makes the read below throw.
-            if (i < _data.l_players.Count && _data.l_players[i] == null)
+            // Empty seats are hidden, as are displays whose index lies beyond l_players.
+            if (i >= _data.l_players.Count || _data.l_players[i] == null)
             {
                 l_display[i].gameObject.SetActive(false);
                 continue;
@@ -127,7 +126,7 @@ public class MPComponent_Result : GenericMenuViewComponent
         // Revealed from last place to first, with a random one of four result sounds before each.
         for (int i = l_display.Count - 1; i >= 0; i--)
         {
-            PlayerState state = m_data.l_players[i];
+            PlayerState state = i < m_data.l_players.Count ? m_data.l_players[i] : null;
             if (state != null)
             {
                 s.AppendCallback(delegate
@@ -147,7 +146,7 @@ public class MPComponent_Result : GenericMenuViewComponent
             int node = 0;
             for (int i = l_display.Count - 1; i >= 0; i--)
             {
-                var state = m_data.l_players[i];
+                var state = i < m_data.l_players.Count ? m_data.l_players[i] : null;
                 if (state != null)
                 {
                     float f = wait + node * 0.2f;
