@@ -275,6 +275,7 @@ public class MPComponent_Result_Char : GenericMenuViewComponent {
         _seq.AppendCallback(delegate ()
         {
             m_animating = false;
+            go_ad.SetActive(false);
             go_next.SetActive(true);
             anim.Play("nextBtn", true, true);
         });
