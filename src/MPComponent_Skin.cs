@@ -310,6 +310,8 @@ public class MPComponent_Skin : GenericMenuViewComponent
 
         // These four are always appended after the skin buttons, even when hidden; with n skins,
         // back sits at index 4n and next at 4n + 3.
+        l_btns.RemoveRange(m_btns.Count * 4, l_btns.Count - m_btns.Count * 4);
+        l_mats.RemoveRange(m_btns.Count * 4, l_mats.Count - m_btns.Count * 4);
         l_btns.Add(btn_back);
         l_btns.Add(btn_char_unlock);
         l_btns.Add(btn_char_energy_refill);
@@ -385,8 +387,8 @@ public class MPComponent_Skin : GenericMenuViewComponent
     }
 
     /// <summary>
-    /// InitBtns appends to l_btns and l_mats again without clearing them, so the lists grow with
-    /// each call.
+    /// InitBtns replaces the fixed entries at the end of l_btns and l_mats, so the lists keep their
+    /// length.
     /// </summary>
     public void UnlockedChar()
     {
