@@ -206,7 +206,7 @@ public class MPComponent_Skin_Btn : MonoBehaviour
             }
 
             // The badge hides itself once the sale ends, without needing another Refresh.
-            Utils.SetActive(go_sale, PriceController.Instance.IsSkinOnSale(sale_update.ID));
+            Utils.SetActive(go_sale, PriceController.Instance.IsSkinOnSale(s_sID));
         }
 	}
     #endregion
