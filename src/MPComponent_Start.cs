@@ -82,6 +82,7 @@ public class MPComponent_Start : GenericMenuViewComponent
 
 			int _index = i;
 			l_btns[i].SetCallback(delegate {
+				UIController_MP.Instance.Char_SelectChar(GetID(_index));
 				Select(GetID(_index), true);
 			});
 		}
