@@ -32,7 +32,7 @@ public class PUNMessage_SKILL
         lock (_mem)
         {
 
-            byte[] bytes = _mem;
+            byte[] bytes = 3 + obj.players.Count > _mem.Length ? new byte[3 + obj.players.Count] : _mem;
             int idx = 0;
 
             bytes[idx++] = (byte)index;
