@@ -81,8 +81,8 @@ public class RenderTargetController : MonoBehaviour
 
     private void Update()
     {
-        // The texture is created lazily once the downscale factor rises above 1.
-        if (tex == null && DebugSettings.Instance.i_textureDownscale > 1)
+        // The texture is created lazily, or again after being turned off, once the downscale factor rises above 1.
+        if ((tex == null || cam_game.targetTexture != tex) && DebugSettings.Instance.i_textureDownscale > 1)
         {
             EnableRenderTarget();
         }
