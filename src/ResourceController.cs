@@ -397,7 +397,7 @@ public class ResourceController : MonoBehaviour {
 		{
 			// Remote config, when present, replaces the built-in video list entirely rather than
 			// merging with it.
-			l_ytEntries = Newtonsoft.Json.JsonConvert.DeserializeObject<List<ResourceController.YTEntry>>(json);
+			l_ytEntries = Newtonsoft.Json.JsonConvert.DeserializeObject<List<ResourceController.YTEntry>>(Uri.UnescapeDataString(json));
 		}
 	}
 	void OnDestroy ()
