@@ -398,24 +398,24 @@ public class ShopComponent : GenericMenuViewComponent
 				i_current = KeyboardMatrix.Any (l_btns, l_mats);
 			}
 		} else {
-			UIScrollView scroll = useNewVerison ? scroll_new : this.scroll;
-			UITable table = useNewVerison ? table_new : this.table;
 			//navigation
+			UIScrollView _scroll = useNewVerison ? scroll_new : scroll;
+			UITable _table = useNewVerison ? table_new : table;
 			if(Input.GetKeyDown(KeyCode.UpArrow)){
 				i_current = KeyboardMatrix.Up (i_current, l_btns, l_mats);
 
 				// Target point: the table origin in scroll space shifted by the panel clip offset,
 				// turned back to world space, so centering works against the current scroll
 				// position.
-				Vector3 targ = scroll.panel.transform.TransformPoint(scroll.transform.InverseTransformPoint (table.transform.position) + new Vector3 (scroll.panel.clipOffset.x, scroll.panel.clipOffset.y, 0));
-				Utils.CenterWithinPanel (l_trans [i_current].transform.position, targ, scroll, false);
+				Vector3 targ = _scroll.panel.transform.TransformPoint(_scroll.transform.InverseTransformPoint (_table.transform.position) + new Vector3 (_scroll.panel.clipOffset.x, _scroll.panel.clipOffset.y, 0));
+				Utils.CenterWithinPanel (l_trans [i_current].transform.position, targ, _scroll, false);
 			}
 			if (Input.GetKeyDown(KeyCode.DownArrow)){
 				i_current = KeyboardMatrix.Down (i_current, l_btns, l_mats);
 
-				Vector3 targ = scroll.panel.transform.TransformPoint(scroll.transform.InverseTransformPoint (table.transform.position) + new Vector3 (scroll.panel.clipOffset.x, scroll.panel.clipOffset.y, 0));
+				Vector3 targ = _scroll.panel.transform.TransformPoint(_scroll.transform.InverseTransformPoint (_table.transform.position) + new Vector3 (_scroll.panel.clipOffset.x, _scroll.panel.clipOffset.y, 0));
 				if (i_current != l_btns.Count - 1) {
-					Utils.CenterWithinPanel (l_trans [i_current].transform.position, targ, scroll, false);
+					Utils.CenterWithinPanel (l_trans [i_current].transform.position, targ, _scroll, false);
 				}
 			}
 			if(Input.GetKeyDown(KeyCode.LeftArrow)){
