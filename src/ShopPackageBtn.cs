@@ -31,9 +31,15 @@ public class ShopPackageBtn: MonoBehaviour
 		// With no entry, the price, info button and label are left untouched and the press routes
 		// to Shop_IAP_Bundle_routine instead of _callback.
 		if (_entry == null) {
-			lbl_desc.text= string.Empty;
-			tex_title.enabled = false;
-			tex_desc.enabled = false;
+			if (lbl_desc != null) {
+				lbl_desc.text= string.Empty;
+			}
+			if (tex_title != null) {
+				tex_title.enabled = false;
+			}
+			if (tex_desc != null) {
+				tex_desc.enabled = false;
+			}
 
 			btn.SetCallback (delegate {
 				UIController.Instance.Shop_IAP_Bundle_routine(_info.productIdentifier);
