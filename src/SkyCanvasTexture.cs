@@ -180,7 +180,8 @@ public class SkyCanvasTexture : SkyAnimationTexture {
 	UITexture _tex;
 	/// <summary>
 	/// Only the transition count is compared, so wrapping from the last slot to slot 0 counts as a
-	/// change. When index is 0, Transition receives -1, which would read the lists at -1.
+	/// change. When index is 0, Transition receives the last slot, as the previous cycle's last
+	/// transition still holds before the first start time.
 	/// </summary>
 	public override void Apply( float _current, Vector2 _center ) {
 
@@ -196,7 +197,7 @@ public class SkyCanvasTexture : SkyAnimationTexture {
 		}
 		if ( (i_last_transition % l_values_transition_time.Count) != (index % l_values_transition_time.Count) ) {
 			i_last_transition = index;
-			Transition(index-1);
+			Transition( (index + l_values_transition_time.Count - 1) % l_values_transition_time.Count );
 		}
 	}
 
@@ -216,6 +217,7 @@ public class SkyCanvasTexture : SkyAnimationTexture {
 		l_values_transition_time = _values_transition_time;
 		l_values_transition_duration = values_transition_duration;
 
+		List<Texture2D> l_prev_gen = l_tex2D_gen;
 		l_tex2D_gen = new List<Texture2D>(_l_tex);
 
 		if ( _tex == null ) {
@@ -285,6 +287,8 @@ public class SkyCanvasTexture : SkyAnimationTexture {
 						l_tex_hash.Add( _l_tex[i].GetInstanceID() );
 					}
 				}
+			} else {
+				l_tex2D_gen = l_prev_gen;
 			}
 		}
 
