@@ -198,6 +198,8 @@ public class SkyGradientTester : MonoBehaviour {
 	[ContextMenu("Init")]
 	public void Init()
 	{
+		if (!Application.isPlaying)
+			InitPropertyIds();
 		if (!b_2D)
 		{
 			// Width i_size texels, one row; bilinear with clamp so the shader gets a smooth ramp
@@ -216,6 +218,8 @@ public class SkyGradientTester : MonoBehaviour {
 	[ContextMenu("Apply")]
 	public void Apply()
 	{
+		if (!Application.isPlaying)
+			InitPropertyIds();
 		if (tex_gradient == null)
 			Init();		
 
@@ -343,13 +347,18 @@ public class SkyGradientTester : MonoBehaviour {
 
 	}
 
-	void Awake()
+	private void InitPropertyIds()
 	{
 		id_tex_gradient = Shader.PropertyToID ("_tex_gradient");
 		id_center = Shader.PropertyToID ("_center");
 		id_asp2 = Shader.PropertyToID ("_asp2");
 		id_minus = Shader.PropertyToID ("_minus");
 		id_multiply = Shader.PropertyToID ("_multiply");
+	}
+
+	void Awake()
+	{
+		InitPropertyIds();
 		// Starting the timer full makes the first Update apply at once.
 		f_timer_apply = f_interval_apply;
 
