@@ -154,7 +154,10 @@ public class SkyGradientTexture : SkyAnimationTexture {
 
 		if ( !Application.isPlaying ) {
 			// Editor only: forces NGUI to push the material changes.
-			GetComponent<UITexture>().panel.RebuildAllDrawCalls();
+			UITexture uiTex = GetComponent<UITexture>();
+			if ( uiTex != null ) {
+				uiTex.panel.RebuildAllDrawCalls();
+			}
 		}
 	}
 
@@ -165,6 +168,14 @@ public class SkyGradientTexture : SkyAnimationTexture {
 	public int d_export_size_gradient = 64;
 	public int d_export_size_time = 512;
 	public UnityEngine.AnimationCurve curve_time;
+	private Texture2D _texGradient;
+	private void DestroyTexture( Texture _t ) {
+		if ( Application.isPlaying ) {
+			Destroy( _t );
+		} else {
+			DestroyImmediate( _t );
+		}
+	}
 	public void ApplyGradient( List<Gradient> _grad, float _current, Vector2 _center ) {
 		
 		if ( !Application.isPlaying || !b_cachedIDs ) {
@@ -173,8 +184,12 @@ public class SkyGradientTexture : SkyAnimationTexture {
 		
 		// _current is scaled to a key index, so 0.5 with 4 gradients gives key 2.0.
 		Color[] col = GetGradientColorsFor2D( _current*_grad.Count, _grad );
-		// A new texture is made on every call; only the one bound at destroy time is unloaded.
+		// A new texture is made on every call and the previous one is destroyed.
+		if ( _texGradient != null ) {
+			DestroyTexture( _texGradient );
+		}
 		Texture2D tex = new Texture2D( d_export_size_gradient, 1, TextureFormat.ARGB32, false );
+		_texGradient = tex;
 		tex.filterMode = FilterMode.Bilinear;
 		tex.wrapMode = TextureWrapMode.Clamp;
 		tex.SetPixels( col );
@@ -209,7 +224,14 @@ public class SkyGradientTexture : SkyAnimationTexture {
 	void OnDestroy() {
 		removeListeners();
 		if ( mat != null ) {
-			Resources.UnloadAsset( mat.GetTexture( id_tex_gradient ) );
+			Texture boundTex = mat.GetTexture( id_tex_gradient );
+			if ( _texGradient == null || boundTex != _texGradient ) {
+				Resources.UnloadAsset( boundTex );
+			}
+		}
+		if ( _texGradient != null ) {
+			DestroyTexture( _texGradient );
+			_texGradient = null;
 		}
 	}
 	
