@@ -109,8 +109,10 @@ public class SkyTestObj : MonoBehaviour
 					bool v_outOfRange = false;
 
 					//in case start in 24:00 and sky time loops back to 0:00
-					if (scg_light.l_lightSch[a].range_night_end.current > sky.tints.Count) 
+					if (scg_light.l_lightSch[a].range_night_end.current > sky.tints.Count) {
 						v_outOfRange = sky.current + sky.tints.Count > scg_light.l_lightSch[a].range_night_end.current && sky.current < scg_light.l_lightSch[a].range_night_start.current;
+						v_inRange = !v_outOfRange;
+					}
 					else 
 						v_outOfRange = sky.current > scg_light.l_lightSch[a].range_night_end.current;
 
