@@ -2344,7 +2344,7 @@ public class TileViewController : MonoBehaviour {
             }
 
             // A selection that has just become invalid is cleared.
-            if(l_showingSelectionExcludes.Contains(v2_selected_1)) {
+            if(l_showingSelectionExcludes != null && l_showingSelectionExcludes.Contains(v2_selected_1)) {
                 v2_selected_1 = new Vector2(-1, -1);
             }
         }
