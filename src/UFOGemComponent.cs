@@ -119,7 +119,7 @@ public class UFOGemComponent : GenericMenuViewComponent
 		_a_back = _noAD;
 		_a_confirm = _AD;
 
-		// When _activeAD is false the ad button is hidden, and Enter with no focus still calls
+		// When _activeAD is false the ad button is hidden, and Enter with no focus does not call
 		// _AD.
 		btn_AD.gameObject.SetActive(_activeAD);
 		EnableBtns(true);
@@ -160,7 +160,7 @@ public class UFOGemComponent : GenericMenuViewComponent
 
 		// Enter without keyboard focus runs the default confirm action; with focus, UpdateKeyboard
 		// runs the focused button instead.
-		if(i_current == -1)
+		if(i_current == -1 && (!go_double.activeSelf || (btn_AD.gameObject.activeSelf && btn_AD.enabled && AdsController.Instance.CanShowIncentivizedAd())))
 		{
 			if(UIController.Instance.LateUpdate_EnterBtn(UIView.UFO_Gem) || UIController.Instance.LateUpdate_EnterBtn(UIView.Daily_Reward))
 			{
