@@ -1138,6 +1138,8 @@ public class UIController_MP : MonoBehaviour {
     public void Game_Reconnect_Fail() {
         Debug.LogWarning("Attempt Reconnect Fail");
 
+        b_reconnecting = false;
+
         uiMain.NewPopup(Localization.Get("cant_reconnect"), Localization.Get("reconnect"), Localization.Get("cancel"), 
             Game_Lost_Connection_Retry, Game_Lost_Connection_Cancel);
     }
