@@ -231,6 +231,7 @@ public class UfoController : MonoBehaviour {
 				{
 					RandomizeReward ();
 				}
+				_setNextReward = false;
 
 				if (CanShowReward())
 				{

@@ -196,10 +196,10 @@ public class PopupsSessionTests
     {
         NewSession();
         foreach (string line in "wait 3\nkey Escape\nwait 1\ntap StartComponent.btn_sp\nwait 1\ntap PopupComponent.btn_yes\nwait 2".Split('\n')) Run(line);
-        Call("SetRewardAsAD");
         string wheel = "";
         for (int i = 0; i < 4 && !wheel.Contains("gift_watchAdsToSpin"); i++)
         {
+            Call("SetRewardAsAD");
             for (int t = 0; t < 140 && !FlyerShown(); t++) Run("wait 1");
             Tap("GameComponent.btn_ufo");
             wheel = Run("show");
