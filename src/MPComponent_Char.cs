@@ -596,8 +596,6 @@ public class MPComponent_Char : GenericMenuViewComponent
             grid_char_btn_UK.repositionNow = true;
         }
         #endregion
-
-        RefreshPanel();
     }
 
     private void RefreshPanel()
@@ -612,7 +610,7 @@ public class MPComponent_Char : GenericMenuViewComponent
 		// depends on which panel is showing. For the US button at i = 1, Up is -3 when the unlock
 		// panel is active, which lands on slot 1 (unlock), and -2 when the energy panel is active,
 		// which lands on slot 2 (refill).
-		for(int i = 0, _i = GameSettings.Instance.CharIDListByGameID(Games.US).Count; i < _i && i + 3 < l_mats.Count; i ++)
+		for(int i = 0, _i = GameSettings.Instance.CharIDListByGameID(Games.US).Count; i < _i; i ++)
 		{
 			if(go_char_unlock.activeInHierarchy)
 			{
