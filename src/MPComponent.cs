@@ -94,8 +94,8 @@ public class MPComponent_Surv : GenericMenuViewComponent
       l_scoreView;    //0 self, 1-2-3-4 others
 
     /// <summary>
-    /// Both ID maps are filled together by the AddViewEntry methods; Update indexes d_statusViews
-    /// by every sorted player and throws if one is missing.
+    /// Both ID maps are filled together by the AddViewEntry methods; Update sets the rank on the
+    /// status view of every sorted player that has one.
     /// </summary>
     public Dictionary <string, DebugMPView>
       d_scoreViews = new Dictionary <string, DebugMPView> ();
@@ -196,7 +196,7 @@ public class MPComponent_Surv : GenericMenuViewComponent
       this.d_players[_ID].Update (_player);
 
       // One pooled view per other player; extra players still get a Player entry but no views,
-      // which makes the status lookup in Update fail.
+      // so Update ranks them without a status view.
       if (this.i_pool_scoreViews < this.l_scoreViewsOthers.Count) {
         this.d_statusViews[_ID] = this.l_statusView[this.i_pool_scoreViews + 1];
         this.d_statusViews[_ID].Init (_ID, _player.s_name);
@@ -327,7 +327,8 @@ public class MPComponent_Surv : GenericMenuViewComponent
           i_high_score = this.l_players[i].score;
 
         this.l_players[i].rank = i + 1;
-        this.d_statusViews[this.l_players[i].ID].SetRank (i_high_score == this.l_players[i].score);
+        if (this.d_statusViews.ContainsKey (this.l_players[i].ID))
+          this.d_statusViews[this.l_players[i].ID].SetRank (i_high_score == this.l_players[i].score);
       }
 
       // Band of 5000 containing the top score. Example: 12,300 gives 10,000 to 15,000; zero gives

@@ -145,7 +145,7 @@ public class SkyGradientTester : MonoBehaviour {
 				gradient.SetKeys(_colorKeys, _alkeys);
 			}
 		
-			if (centers.Count > 0)
+			if (centers.Count > _ceil)
 			{
 				Vector2 v2 = Vector2.Lerp(centers[_floor], centers[_ceil], _progress);
 				SetCenter(v2);
